@@ -41,4 +41,52 @@ public class CharacterData : ReflectionData
     /// </summary>
     public float Nutrition;     //营养值
     public float Exercise;  //运动值
+
+    public enum MBTIFlag
+    {
+        EI_Introverted = 1,
+        EI_Extraversion = 2,
+        SN_ImaginativeIntuition = 4,
+        SN_ObservationPerception = 8,
+        FT_ConsiderFeeling = 16,
+        FT_Reason = 32,
+        PJ_Sober = 64,
+        PJ_Perception = 128,
+    }
+    public enum AttributeFunctionFlag
+    {
+        None, PlayerAttributeRevise, PlayerBuff, RemoveBuff, PlayerScenes, CreatePassiveAction, PlayerSceneRight,
+        PlayerSubData, ScenesRelatedRevise, GoodsRelatedRevise, ItemDurabilityRevise, ConditionToAttributeFunction,
+    }
+    public enum AttributeFunctionRestrictionFlag
+    {
+        StopCurrentAction = 1,
+        EnergyOffset = 2,
+    }
+    public enum AttributeFunctionModifyType
+    {
+        None, AddAllBuffToPlayerList, AddRandomBuffToPlayerList, AddRandomBuffToAllRelationship, AddAllBuffToAllRelationship,
+        RemovePlayerBuff, RemovePlayerBuffListClassId, AddScenesRight, RemoveScenesRight,
+        FaceId, FaceAgeType, HomeId, SchoolId, SchoolLevel, Salary, InterestClassCount,
+        AddAction, DeleteAction, AddTempCondition, DeleteTempCondition, CreateGoods, DestroyGoods,
+        CreateItemToPack, DestroyItemFromPack, DestroyOrCreateForChance, ReviseDurabilityDown, ReviseDurabilityUp,
+    }
+    public enum AttributeModifyData { None }
+    public enum BorderCondition { None }
+    public enum ValueRevision { None }
+    public enum MainConditionType
+    {
+        None, Attribute, Buff, BuffLevel, WorldTime, PlayerSubData, PlayerScenes, NowActionInfo, ScenesGoodActionLevel,
+        OnBodyItem, PlayerDataOnAgeStar,
+    }
+    public enum ConFlag
+    {
+        Or = 1,
+        Not = 2,
+    }
+    public enum WorldTimeType { HourSlot = 1, Season }
+    public enum PlayerSubDataType { FaceId = 1, FaceAgeType, HomeId, SchoolId, SchoolLevel, Salary, AccessibleScene, InterestClassCount }
+    public enum ActionInfoType { ActionLevel = 1, ActionClass, GoodsId, GoodsClass }
+    public enum OnBodyItemType { ById = 1, ByClass, ByIdDurability, ByClassDurability }
+    public enum PlayerDataOnAgeStarSubtype { ConstitutionOnAge = 1, WisdomOnAge, CharimaOnAge }
 }

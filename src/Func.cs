@@ -609,7 +609,7 @@ public static class Func
         return NewList;
     }
 
-    public static bool ChancePass(float Chance, float MaxRate)
+    public static bool ChancePass(float Chance, float MaxRate = 100f)
     {
         // The +1 shifts the roll to 1..MaxRate+1, so Chance 0 never passes.
         float Rate = UnityEngine.Random.Range(0, MaxRate) + 1;

@@ -256,7 +256,7 @@ public class GameStoreUIBase : MonoBehaviour
         {
             world.system.speedUpLock = true;
 
-            player.setActionUIState(player.currentEnterGoods.userPackActionEnabled ? Player.ActionUIState.SpeedUpAndConfirm : Player.ActionUIState.Hide);
+            player.setActionUIState(player.currentEnterGoods.userPackActionEnabled ? Player.ActionUIState.GoodsAndPack : Player.ActionUIState.Goods);
         }
 
         GameObject.Destroy(this.gameObject);

@@ -63,7 +63,7 @@ public class SceneEditStageEx : StageManager.Stage
         // These values are computed but never applied to the camera.
         var size = Camera.main.pixelRect;
         Vector2 dSize = size.size;
-        dSize.Set(m_sceneEditor.cameraSize.x, m_sceneEditor.cameraSize.y);
+        dSize.Set(m_sceneEditor.camSize.x, m_sceneEditor.camSize.y);
         m_sceneEditor.pathsViewer.gameObject.SetActive(false); ;
     }
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 
-namespace MainGame
+namespace MainGameParts
 {
     [AddComponentMenu("场景/门")]
     public class Door : Part

@@ -1,0 +1,6 @@
+/// <summary>
+/// NpcAi.tbl row; no column is read yet.
+/// </summary>
+public class TBL_AutoMotion
+{
+}

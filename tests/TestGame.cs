@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A host started as README says, with its log and screen captured, and a clean GameData folder.
+/// </summary>
+public sealed class TestGame : IDisposable
+{
+    public readonly Host host;
+    public readonly List<string> log = new List<string>();
+    readonly StringWriter m_screen = new StringWriter();
+
+    public TestGame(bool editor = false, int seed = 1, bool keepSave = false)
+    {
+        if (!keepSave && Directory.Exists("GameData"))
+            Directory.Delete("GameData", true);
+        // One process runs many games here: prefabs cached from the last engine are gone.
+        PrefabFactory.instance.releaseAssets();
+        EngineHost.SeedRandom(seed);
+        EngineHost.onLog += log.Add;
+        host = new Host(editor);
+        host.output = m_screen;
+    }
+
+    public TestGame run(params string[] lines)
+    {
+        foreach (string line in lines)
+            host.execute(line);
+        return this;
+    }
+
+    /// <summary>The screen as show prints it.</summary>
+    public string screen()
+    {
+        m_screen.GetStringBuilder().Clear();
+        host.show();
+        return m_screen.ToString();
+    }
+
+    public bool logged(string text)
+    {
+        return log.Exists(l => l.Contains(text));
+    }
+
+    public static GameWorldManager world { get { return GameWorldManager.instance; } }
+    public static Player player { get { return GameWorldManager.instance.player; } }
+
+    public void Dispose()
+    {
+        EngineHost.onLog -= log.Add;
+    }
+}
