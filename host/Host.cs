@@ -260,6 +260,8 @@ public class Host
             if (t != null && EngineHost.IsActiveInHierarchy(go) && t.text.Length > 0)
                 output.WriteLine("[" + go.name + "] " + t.text.Replace("\n", " / "));
         }
+        foreach (string draw in EngineHost.guiDraws)
+            output.WriteLine("[GUI] " + draw);
         Camera cam = Camera.main;
         if (cam == null)
             return;

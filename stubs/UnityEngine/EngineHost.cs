@@ -160,6 +160,9 @@ public static class EngineHost
 
     public static bool quitRequested => Runtime.s_quit;
 
+    // What GUI drew in the last frame, one line a texture.
+    public static IEnumerable<string> guiDraws => GUI.s_draws.ToArray();
+
     // Every Debug line (warnings, errors and exceptions prefixed "Warning: ", "Error: ", "Exception: ").
     public static event Action<string> onLog;
 

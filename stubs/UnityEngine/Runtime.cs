@@ -124,6 +124,7 @@ internal static class Runtime
             if (b.m_awoken && !b.m_started && Runnable(b)) { b.m_started = true; Send(b, "Start"); }
         foreach (MonoBehaviour b in snapshot)
             if (b.m_started && Runnable(b)) Send(b, "Update");
+        GUI.s_draws.Clear();
         foreach (MonoBehaviour b in snapshot)
             if (b.m_started && Runnable(b)) Send(b, "OnGUI");
         ProcessDestroys();

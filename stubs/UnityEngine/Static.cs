@@ -132,7 +132,11 @@ public static class GUI
 {
     public static Color color { get; set; } = Color.white;
 
-    public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
+    // What was drawn in the last frame, for the host's screen ("MovieTexture alpha 0.50").
+    internal static readonly System.Collections.Generic.List<string> s_draws = new System.Collections.Generic.List<string>();
+
+    public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
+        => s_draws.Add(image.GetType().Name + " alpha " + color.a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 }
 
 [AttributeUsage(AttributeTargets.Class, Inherited = false)]
