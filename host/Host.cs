@@ -256,9 +256,16 @@ public class Host
     {
         foreach (GameObject go in EngineHost.sceneObjects)
         {
+            if (!EngineHost.IsActiveInHierarchy(go))
+                continue;
             Text t = go.GetComponent<Text>();
-            if (t != null && EngineHost.IsActiveInHierarchy(go) && t.text.Length > 0)
+            if (t != null && t.text.Length > 0)
                 output.WriteLine("[" + go.name + "] " + t.text.Replace("\n", " / "));
+            Slider s = go.GetComponent<Slider>();
+            if (s != null)
+                output.WriteLine("[" + go.name + "] " + f(s.value) + "/" + f(s.maxValue));
+            if (go.GetComponent<GridLayoutGroup>() != null && go.name.EndsWith("Star"))
+                output.WriteLine("[" + go.name + "] " + new string('★', go.GetComponentsInChildren<Image>().Length));
         }
         foreach (string draw in EngineHost.guiDraws)
             output.WriteLine("[GUI] " + draw);

@@ -189,14 +189,13 @@ public abstract class Character : Part
         _onSceneChanged(scene);
     }
 
+    /// <summary>
+    /// Stops walking and hides the bubbles; a running action is stopped by the next scene change.
+    /// </summary>
     public void onLeaveGameSceneStage()
     {
         cancelBook();
         idle();
-        if (actController != null)
-            actController.stopAction(ActionController.InterruptType.System, false);
-        if (currentEnterGoods != null)
-            leaveGoods();
         thinkEnd();
         if (uiSayText != null) uiSayText.gameObject.SetActive(false);
         m_sayTimer = 0;

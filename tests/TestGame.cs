@@ -15,10 +15,15 @@ public sealed class TestGame : IDisposable
     public readonly List<string> log = new List<string>();
     readonly StringWriter m_screen = new StringWriter();
 
-    public TestGame(bool editor = false, int seed = 1, bool keepSave = false)
+    public TestGame(bool editor = false, int seed = 1, bool keepSave = false, bool guide = true)
     {
         if (!keepSave && Directory.Exists("GameData"))
             Directory.Delete("GameData", true);
+        if (!guide)
+        {
+            Directory.CreateDirectory("GameData");
+            File.WriteAllText("GameData/config.ini", "[System]\ngameGuide = 0\n");
+        }
         // One process runs many games here: prefabs cached from the last engine are gone.
         PrefabFactory.instance.releaseAssets();
         EngineHost.SeedRandom(seed);
@@ -32,6 +37,12 @@ public sealed class TestGame : IDisposable
         foreach (string line in lines)
             host.execute(line);
         return this;
+    }
+
+    /// <summary>A new game, past its startup aside.</summary>
+    public TestGame newGame()
+    {
+        return run("click uiNewGameBtn", "wait 7");
     }
 
     /// <summary>The screen as show prints it.</summary>
