@@ -43,12 +43,17 @@ public static class Prefabs
         return p;
     }
 
+    /// <summary>
+    /// Goods with one place for a user, or none when they offer no action.
+    /// </summary>
     static Goods goods(string name, int id, string label, params int[] actions)
     {
         Goods g = part<Goods>(name, id, 2, 1);
         g.classID = id;
         g.partName = label;
         g.actionIds.AddRange(actions);
+        if (actions.Length > 0)
+            g.userPlaceList.Add(new UserPlace());
         return g;
     }
 

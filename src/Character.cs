@@ -368,11 +368,8 @@ public abstract class Character : Part
     {
         if (uiSayText == null || (m_sayTimer > 0 && priority < m_sayPriority))
             return;
-        GameWorldManager.SystemConfig sys = GameWorldManager.instance.system;
         m_sayPriority = (int)priority;
-        m_sayTimer = Mathf.Abs(text.Length * sys.characterTalkSpeed);
-        if (m_sayTimer < sys.characterTalkMinTime)
-            m_sayTimer = sys.characterTalkMinTime;
+        m_sayTimer = _talkTime(text);
         uiSayText.text = text;
         uiSayText.gameObject.SetActive(true);
         Debug.Log(name + ": " + text);
@@ -384,7 +381,7 @@ public abstract class Character : Part
     }
 
     /// <summary>
-    /// A time of 0 keeps the thought until thinkEnd.
+    /// With a time of 0 the thought shows as long as a line of its length is said.
     /// </summary>
     public void think(string iconOrText, float time)
     {
@@ -392,7 +389,14 @@ public abstract class Character : Part
             return;
         uiThinkText.text = iconOrText;
         uiThinkText.gameObject.SetActive(true);
-        m_thinkTimer = time;
+        m_thinkTimer = time > 0 ? time : _talkTime(iconOrText);
+    }
+
+    private float _talkTime(string text)
+    {
+        GameWorldManager.SystemConfig sys = GameWorldManager.instance.system;
+        float t = text.Length * sys.characterTalkSpeed;
+        return t < sys.characterTalkMinTime ? sys.characterTalkMinTime : t;
     }
 
     public void thinkEnd()

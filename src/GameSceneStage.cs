@@ -607,6 +607,8 @@ public class GameSceneStage : StageManager.Stage
                     if (buff.count < buff.maxCount)
                     {
                         containTaskBuff = true;
+                        // The label is looked up among active objects, so the panel is shown first.
+                        gameUI.uiTaskBuffBtnGroup.gameObject.SetActive(true);
                         Slider sl = Instantiate(uiObjTaskBuffSlider) as Slider;
                         sl.name = buff.data.Name;
                         sl.GetComponent<RectTransform>().SetParent(gameUI.uiTaskBuffBtnGrid.transform, false);

@@ -70,8 +70,6 @@ public class Goods : Part
         m_wiatPlace.goods = this;
         speciaPlace.userPlace.goods = this;
         m_initDurability = durability;
-        if (userPlaceList.Count == 0 && !(this is Gateway))
-            userPlaceList.Add(new UserPlace());
         foreach (UserPlace up in userPlaceList)
             up.goods = this;
         _setActions(actionIds);

@@ -45,6 +45,14 @@ public sealed class TestGame : IDisposable
         return run("click uiNewGameBtn", "wait 7");
     }
 
+    /// <summary>A tap and release at the screen pixel of a world point.</summary>
+    public TestGame tap(Vector3 world)
+    {
+        Vector3 v = Camera.main.WorldToViewportPoint(world);
+        string xy = (int)(v.x * Camera.main.pixelWidth) + " " + (int)(v.y * Camera.main.pixelHeight);
+        return run("tap " + xy, "release " + xy);
+    }
+
     /// <summary>The screen as show prints it.</summary>
     public string screen()
     {
