@@ -44,6 +44,7 @@ public abstract class Character : Part
     private float m_sayTimer;
     private int m_sayPriority;
     private float m_thinkTimer;
+    private bool m_loadingPack;
 
     public Character()
     {
@@ -119,6 +120,7 @@ public abstract class Character : Part
     {
         m_animator = GetComponentInChildren<CharacterAnimator>();
         goodsPack.owner = this;
+        goodsPack.registerEvent(_onPackAdd, _onPackRemove);
         GameWorldManager.GameTime gt = GameWorldManager.instance.gameTime;
         gt.registerMinuteChangedEvent(_onMinuteChanged);
         gt.registerHourChangedEvent(_onHourChanged);
@@ -129,8 +131,12 @@ public abstract class Character : Part
         if (uiThinkText != null) uiThinkText.gameObject.SetActive(false);
     }
 
+    /// <summary>
+    /// A new game starts with an empty pack.
+    /// </summary>
     public void resetInfo()
     {
+        clearPack();
         _onResetInfo();
     }
 
@@ -423,20 +429,26 @@ public abstract class Character : Part
 
     #region pack
     /// <summary>
+    /// Every item that comes into the pack, a stacked piece too; a whole item that leaves.
+    /// </summary>
+    private void _onPackAdd(ItemGoods ig, int count)
+    {
+        _onAddItem(ig, m_loadingPack);
+    }
+
+    private void _onPackRemove(ItemGoods ig, int count)
+    {
+        if (count == 0)
+            _onRemoveItem(ig);
+    }
+
+    /// <summary>
     /// A stackable item joins an unfull stack of its kind; otherwise a new item takes a free slot.
     /// Null when the pack is full or the id is unknown.
     /// </summary>
     public ItemGoods createItem(int itemId)
     {
-        return _createItem(itemId, false);
-    }
-
-    private ItemGoods _createItem(int itemId, bool isLoadData)
-    {
-        ItemGoods ig = goodsPack.createItem(itemId);
-        if (ig != null)
-            _onAddItem(ig, isLoadData);
-        return ig;
+        return goodsPack.createItem(itemId);
     }
 
     /// <summary>
@@ -447,9 +459,7 @@ public abstract class Character : Part
         ItemGoods ig = findItem(itemId);
         if (ig == null)
             return false;
-        bool whole = goodsPack.destroyItem(ig, 1);
-        if (whole)
-            _onRemoveItem(ig);
+        goodsPack.destroyItem(ig, 1);
         return true;
     }
 
@@ -464,7 +474,6 @@ public abstract class Character : Part
             goodsPack.swap(ig, where);
         else
             goodsPack.destroyItem(ig, 0);
-        _onRemoveItem(ig);
     }
 
     public void clearPack()
@@ -571,7 +580,7 @@ public abstract class Character : Part
         {
             xReader.Read();
         } while (xReader.NodeType != XmlNodeType.Element);
-        goodsPack.clear();
+        m_loadingPack = true;
         int num = System.Convert.ToInt32(xReader.GetAttribute("num"));
         for (int i = 0; i < num; ++i)
         {
@@ -579,10 +588,11 @@ public abstract class Character : Part
             {
                 xReader.Read();
             } while (xReader.NodeType != XmlNodeType.Element);
-            ItemGoods ig = _createItem(System.Convert.ToInt32(xReader.GetAttribute("id")), true);
+            ItemGoods ig = goodsPack.createItem(System.Convert.ToInt32(xReader.GetAttribute("id")));
             if (ig != null)
                 ig.xml_load(xReader);
         }
+        m_loadingPack = false;
     }
     #endregion
 }

@@ -148,10 +148,10 @@ public class GameStoreUI_Trash : GameStoreUIBase
             return;
         }
 
-        m_userPack.swap(m_currentItem, m_pack);
         // Only items with a positive table durability lose wear; 0.8 means 100 becomes 80.
         if (m_currentItem.itemData.Durability > 0)
             m_currentItem.durability *= 0.8f;
+        m_userPack.swap(m_currentItem, m_pack);
         m_currentItem = null;
         uiGroupTips.gameObject.SetActive(false);
     }
