@@ -25,7 +25,9 @@ public static class EditorScene
 
     public static void build(Host host)
     {
-        Make.obj("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
+        Camera cam = Make.obj("Main Camera").AddComponent<Camera>();
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.orthographicSize = 5.4f;
 
         GameObject root = Make.obj("SceneEditor");
         SceneEditorEx editor = root.AddComponent<SceneEditorEx>();

@@ -6,6 +6,18 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+static class TestSetup
+{
+    /// <summary>
+    /// DataPathManager keeps the paths it first sees, so the Assets folder is set before any test.
+    /// </summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void init()
+    {
+        EngineHost.dataPath = Host.findAssets();
+    }
+}
+
 /// <summary>
 /// A host started as README says, with its log and screen captured, and a clean GameData folder.
 /// </summary>
