@@ -1211,7 +1211,7 @@ public class Player : Character
         //If none SceneID, use Enum to get the scene
         if (SceneEnum > 0)
         {
-            gs = GameWorldManager.instance.sceneManager.findScene((GameSceneManager.SceneType)Value2, this);
+            gs = GameWorldManager.instance.sceneManager.findScene((GameSceneManager.SceneType)SceneEnum, this);
         }
         //If no sceneID and Enum, use current scene
         else if (SceneId == 0)

@@ -61,8 +61,12 @@ public class EventTests
             e = endings(g);
             Assert.Equal(3, e.Length);
             Assert.Contains("交给妈妈", e[2]);
+            // The fallback ending keeps an apple in the home's box.
+            g.run("click uiEndingGroup");
+            Goods box = TestGame.world.sceneManager.findScene(GameSceneManager.SceneType.Home, p).findGoods(2110, 1);
+            Assert.Equal(1, box.goodsPack.itemList[0].itemId);
             p.info.Money = 20;
-            g.run("click uiEndingGroup", "type event 4");
+            g.run("type event 4");
             Assert.Equal(2, endings(g).Length);
         }
     }

@@ -182,4 +182,37 @@ public class GoodsTests
             Assert.False(p.reaction(999));
         }
     }
+
+    [Fact]
+    public void SceneEffectsChangeWhatGoodsOfferToTheirUsers()
+    {
+        using (var g = new TestGame(guide: false))
+        {
+            g.newGame();
+            Player p = TestGame.player;
+            GameScene scene = TestGame.world.sceneManager.currentScene;
+            p.immediatelyMoveTo(2030, 1, 1020);
+            scene.removeAction(2030, 1, 1020);
+            Assert.Null(p.actController.currentAct);
+            Assert.False(goods(2030).actionDict.ContainsKey(1020));
+            p.useGoods(goods(2030));
+            g.run("wait 0.1");
+            scene.addAction(2030, 1, 1020);
+            Assert.True(goods(2030).actionDict.ContainsKey(1020));
+            g.run("wait 0.1");
+            Assert.Contains("[Text] 看书", g.screen());
+            p.info.Hunger = 0;
+            scene.addTempCondition(2030, 1, 111);
+            p.useGoods(goods(2030));
+            g.run("wait 0.1");
+            Assert.Null(p.currentEnterGoods);
+            scene.removeTempCondition(2030, 1, 111);
+            p.useGoods(goods(2030));
+            g.run("wait 0.1");
+            Assert.NotNull(p.currentEnterGoods);
+            Assert.NotNull(scene.createTempGoods(2030, 1, 3));
+            scene.destroyTempGoods(2030, 1, 3);
+            Assert.Empty(goods(2030).goodsPack.itemList);
+        }
+    }
 }
