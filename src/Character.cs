@@ -229,12 +229,12 @@ public abstract class Character : Part
     /// <summary>
     /// Books the goods and walks to the place it gives; arriving enters the goods.
     /// </summary>
-    public void useGoods(Goods goods, bool special = false)
+    public void useGoods(Goods goods)
     {
         cancelBook();
         if (currentEnterGoods != null)
             leaveGoods();
-        Vector3 p = goods.bookPlace(this, special);
+        Vector3 p = goods.bookPlace(this);
         moveTo(p);
         m_targetGoods = goods;
     }

@@ -116,6 +116,12 @@ public class StoreTests
             Goods box = TestGame.world.sceneManager.currentScene.findGoods(2110, 1);
             Assert.Single(box.goodsPack.itemList);
             Assert.Null(p.findItem(1));
+            // The box keeps food fresh twice as long as the pack.
+            ItemGoods apple = box.goodsPack.itemList[0];
+            float life = apple.lifeTime, bookLife = p.findItem(3).lifeTime;
+            TestGame.world.onGameTimeUpdate(600);
+            Assert.Equal(life - 300, apple.lifeTime, 1);
+            Assert.Equal(bookLife, p.findItem(3).lifeTime);
             g.run("wait 0.1", "click 苹果", "click uiBtnFetch");
             Assert.NotNull(p.findItem(1));
             g.run("click uiBtnClose");
