@@ -22,6 +22,12 @@ public class NewGameTests
             Assert.Equal(1000, p.actController.currentAct.data.ClassId);
             Assert.Contains("你出生在一个普通的家庭", g.screen());
             Assert.Equal(1, TestGame.world.gameAsideCount);
+            int minute = TestGame.world.gameTime.minute;
+            g.run("wait 3.5");
+            string screen = g.screen();
+            Assert.Contains("好好长大吧", screen);
+            Assert.DoesNotContain("你出生在一个普通的家庭", screen);
+            Assert.Equal(minute, TestGame.world.gameTime.minute);
         }
     }
 
