@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One animation of a character, as a child of its CharacterAnimator. An animation with a play
-/// time ends by itself after it; one without loops until it is stopped.
+/// One animation of a character, as a child of its CharacterAnimator; it plays from start until
+/// it is stopped.
 /// </summary>
 public class AnimState : MonoBehaviour
 {
@@ -13,9 +13,6 @@ public class AnimState : MonoBehaviour
     public string stateName;
     public SpriteRenderer headSprite;
     public CharacterAnimator.FaceType faceType;
-    public float playTime;
-
-    private float m_timer;
 
     public void registerEvent(onAnimDelegate onStart, onAnimDelegate onEnd)
     {
@@ -25,14 +22,12 @@ public class AnimState : MonoBehaviour
 
     public void start()
     {
-        m_timer = playTime;
         if (_onStartEvent != null)
             _onStartEvent(this);
     }
 
     public void stop()
     {
-        m_timer = 0;
         if (_onEndEvent != null)
             _onEndEvent(this);
     }
@@ -40,11 +35,5 @@ public class AnimState : MonoBehaviour
     public void changeHead(Sprite s)
     {
         headSprite.sprite = s;
-    }
-
-    private void Update()
-    {
-        if (m_timer > 0 && (m_timer -= Time.deltaTime) <= 0)
-            stop();
     }
 }

@@ -314,32 +314,23 @@ public abstract class Character : Part
     private void _updateMove(float deltaTime)
     {
         Vector3 pos = transform.position;
-        Vector3 delta = m_moveTarget - pos;
-        delta.z = 0;
-        float dist = Mathf.Abs(delta.x) + Mathf.Abs(delta.y);
+        Vector2 delta = new Vector2(m_moveTarget.x - pos.x, m_moveTarget.y - pos.y);
         float step = moveSpeed * deltaTime;
-        if (step >= new Vector2(delta.x, delta.y).magnitude)
+        if (step < delta.magnitude)
         {
-            _placeAt(m_moveTarget);
-            m_moving = false;
-            if (m_animator != null)
-                m_animator.play(CharacterAnimator.State.Idle_Front);
-            _onMoveEnded();
-            if (m_targetGoods != null)
-            {
-                Goods goods = m_targetGoods;
-                m_targetGoods = null;
-                goods.enter(this);
-            }
+            delta = delta * (step / delta.magnitude);
+            _placeAt(pos + new Vector3(delta.x, delta.y, 0));
+            onMoving();
             return;
         }
-        if (dist > 0)
+        _placeAt(m_moveTarget);
+        idle();
+        if (m_targetGoods != null)
         {
-            Vector2 dir = new Vector2(delta.x, delta.y);
-            dir = dir * (step / dir.magnitude);
-            _placeAt(pos + new Vector3(dir.x, dir.y, 0));
+            Goods goods = m_targetGoods;
+            m_targetGoods = null;
+            goods.enter(this);
         }
-        onMoving();
     }
 
     private void _onMoveEnded()

@@ -64,14 +64,10 @@ public class Goods : Part
     public override bool touchable { get { return true; } }
     public override System.Type tempDataType { get { return typeof(TempData); } }
 
-    protected virtual void Awake()
+    private void Awake()
     {
         goodsPack.owner = this;
-        m_wiatPlace.goods = this;
-        speciaPlace.userPlace.goods = this;
         m_initDurability = durability;
-        foreach (UserPlace up in userPlaceList)
-            up.goods = this;
         _setActions(actionIds);
     }
 

@@ -51,7 +51,7 @@ public class TableDataManager<T> where T : new()
             {
                 if (fields[i] == null || cells[i].Length == 0)
                     continue;
-                fields[i].SetValue(boxed, _parse(cells[i], fields[i].FieldType));
+                fields[i].SetValue(boxed, Convert.ChangeType(cells[i], fields[i].FieldType, CultureInfo.InvariantCulture));
             }
             tbl[Convert.ToInt32(cells[0], CultureInfo.InvariantCulture)] = (T)boxed;
         }
@@ -89,14 +89,5 @@ public class TableDataManager<T> where T : new()
     public void setTbls(Dictionary<int, T> tbls, int tableIndex)
     {
         m_tbls[tableIndex] = tbls;
-    }
-
-    private static object _parse(string cell, Type type)
-    {
-        if (type == typeof(string))
-            return cell.Replace("\\n", "\n");
-        if (type.IsEnum)
-            return Enum.ToObject(type, Convert.ToInt32(cell, CultureInfo.InvariantCulture));
-        return Convert.ChangeType(cell, type, CultureInfo.InvariantCulture);
     }
 }

@@ -14,8 +14,6 @@ public static class EngineHost
     // the one-frame input flags are cleared. Behaviours created during the frame start in the next one.
     public static void Step(float deltaTime) => Runtime.Step(deltaTime);
 
-    public static int frameCount => Runtime.s_frame;
-
     // While a scene is being built, Awake is deferred; EndScene runs it for every component whose object is
     // active in the hierarchy, in creation order (the others get it when they first become active).
     public static void BeginScene() { Runtime.s_building = true; }
@@ -43,7 +41,7 @@ public static class EngineHost
         Runtime.RegisterAsset(path, asset);
     }
 
-    // Destroys every object and forgets prefabs, input, pointerOverUI, the quit flag and the frame count
+    // Destroys every object and forgets prefabs, input, pointerOverUI, and the quit flag
     // (dataPath, screen size, the random seed and onLog subscribers are kept).
     public static void Reset()
     {
@@ -139,22 +137,7 @@ public static class EngineHost
         }
     }
 
-    // Sends a message (e.g. "OnTriggerEnter2D" with the other Collider2D) to every MonoBehaviour of an object
-    // active in the hierarchy, enabled or not, as Unity's physics does; exceptions are logged.
-    public static void SendMessage(GameObject go, string methodName, object arg = null)
-    {
-        if (Object.IsNull(go) || !go.activeInHierarchy || go.isAsset) return;
-        foreach (Component c in go.m_components.ToArray())
-            if (c is MonoBehaviour b && !b.m_destroyed) Runtime.Send(b, methodName, arg);
-    }
-
     // ---- settings and state ----
-
-    public static void SetScreen(int width, int height)
-    {
-        Screen.s_width = width;
-        Screen.s_height = height;
-    }
 
     public static string dataPath { set => Application.s_dataPath = value; }
 

@@ -17,7 +17,6 @@ internal static class Runtime
     static readonly List<Object> s_toDestroy = new List<Object>();
     static bool s_dirty;
     internal static bool s_building, s_quit;
-    internal static int s_frame;
     internal static GameObject s_pendingGo;
     internal static Type s_pendingType;
     static readonly Assembly s_self = typeof(Runtime).Assembly;
@@ -117,7 +116,6 @@ internal static class Runtime
 
     internal static void Step(float deltaTime)
     {
-        s_frame++;
         Time.deltaTime = deltaTime;
         MonoBehaviour[] snapshot = Behaviours();
         foreach (MonoBehaviour b in snapshot)
@@ -200,7 +198,6 @@ internal static class Runtime
         s_toDestroy.Clear();
         s_assets.Clear();
         s_dirty = s_building = s_quit = false;
-        s_frame = 0;
         Time.deltaTime = 0f;
         GUI.color = Color.white;
         Input.Reset();
