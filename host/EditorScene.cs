@@ -40,6 +40,7 @@ public static class EditorScene
 
         Player player = MainScene.character<Player>("Player", root.transform);
         player.partId = 1;
+        player.actCanvas = Make.ui("ActCanvas", player.transform).AddComponent<Canvas>();
         editor.pathsViewer = Make.ui("PathsViewer", root.transform).AddComponent<PathsViewer>();
         editor.pathsViewer.uiText = Make.text("uiPathsText", editor.pathsViewer.transform);
 

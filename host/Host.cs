@@ -264,6 +264,9 @@ public class Host
             Slider s = go.GetComponent<Slider>();
             if (s != null)
                 output.WriteLine("[" + go.name + "] " + f(s.value) + "/" + f(s.maxValue));
+            Dropdown d = go.GetComponent<Dropdown>();
+            for (int i = 0; d != null && i < d.options.Count; i++)
+                output.WriteLine("[" + go.name + "] " + i + (i == d.value ? " * " : " ") + d.options[i].text);
             if (go.GetComponent<GridLayoutGroup>() != null && go.name.EndsWith("Star"))
                 output.WriteLine("[" + go.name + "] " + new string('★', go.GetComponentsInChildren<Image>().Length));
         }

@@ -126,7 +126,9 @@ public class SceneEditStageEx : StageManager.Stage
     public void onSaveOkButtonClicked()
     {
         saveUI.transform.parent.SetSiblingIndex(1);
+        _onLeave();
         m_sceneEditor.sceneName = sceneNameInputUI.text;
+        _onEnter();
         // The scene name must be set before saving, since saveData reads it from the editor.
         m_sceneEditor.saveData( DataPathManager.sceneData);
         saveUI.SetActive(false);

@@ -111,6 +111,9 @@ public class SceneEditorEx : SceneEditor
                 DestroyImmediate(c.gameObject);
             }
         }
+        GameScene held = sceneManager.findSceneByObjName(m_editScene.name);
+        if (held != null)
+            DestroyImmediate(held.gameObject);
         sceneManager.scenes[m_editScene.name] = m_editScene;
         Debug.Log("Load scene: " + name);
     }

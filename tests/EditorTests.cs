@@ -31,21 +31,39 @@ public class EditorTests
     }
 
     [Fact]
-    public void PartsFollowTheDragAndTheBinRemovesAllButCharacters()
+    public void PartsOfASceneSwitchedToFollowTheDragAndTheBinRemovesAllButCharacters()
     {
         using (var g = new TestGame(editor: true))
         {
-            Part road = editor.parts.First(p => p.name == "Road_0");
-            Vector3 from = pixel(road.transform.position);
+            g.run("click uiSaveBtn", "set uiSceneNameInput Home1002", "click uiSaveOkBtn");
+            Part table = editor.parts.First(p => p.name == "Table_7");
+            Vector3 from = pixel(table.transform.position);
             g.run("tap " + xy(from), "drag " + xy(from + new Vector3(100, 50, 0)));
-            Assert.Equal(-4f, road.transform.position.x, 2);
-            Assert.Equal(-2.5f, road.transform.position.y, 2);
+            Assert.Equal(196f, table.transform.position.x, 2);
+            Assert.Equal(-1.5f, table.transform.position.y, 2);
             g.run("drag 1800 100", "release 1800 100", "wait 0.1");
-            Assert.True(road == null);
+            Assert.True(table == null);
             Vector3 p = pixel(editor.player.transform.position);
             g.run("tap " + xy(p), "drag 1800 100", "release 1800 100", "wait 0.1");
             Assert.True(editor.player != null);
-            Assert.Equal(2, editor.parts.Count);
+            Assert.Equal(13, editor.parts.Count);
+        }
+    }
+
+    [Fact]
+    public void LoadingAHeldSceneReplacesIt()
+    {
+        using (var g = new TestGame(editor: true))
+        {
+            g.run("click uiLoadBtn");
+            int idx = g.host.find("uiSceneList").GetComponent<Dropdown>().options.FindIndex(o => o.text == "Home1002");
+            g.run("set uiSceneList " + idx, "click uiLoadOkBtn", "wait 0.1");
+            Assert.Equal(4, editor.sceneManager.scenes.Count);
+            Assert.Single(Object.FindObjectsOfType<Part>(), p => p.name == "Table_7" && p.transform.position.x > 150 && p.transform.position.x < 250);
+            Part table = editor.parts.First(p => p.name == "Table_7");
+            Vector3 from = pixel(table.transform.position);
+            g.run("tap " + xy(from), "drag " + xy(from + new Vector3(100, 0, 0)), "release " + xy(from + new Vector3(100, 0, 0)));
+            Assert.Equal(196f, table.transform.position.x, 2);
         }
     }
 
@@ -142,6 +160,9 @@ public class EditorTests
             Assert.Equal("SceneTestStage", editor.currentStage.sName);
             g.run("tap 1260 340", "release 1260 340", "wait 2");
             Assert.Equal(start.x + 3, editor.player.transform.position.x, 1);
+            g.run("tap 460 340", "release 460 340", "wait 2");
+            Assert.True(editor.player.transform.position.x < start.x);
+            Assert.False(g.logged("Exception"));
             g.run("cancel");
             Assert.Equal("SceneEditStageEx", editor.currentStage.sName);
         }
