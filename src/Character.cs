@@ -76,7 +76,6 @@ public abstract class Character : Part
     public Goods currentEnterGoods { get; set; }
     public UserPlace targetPlace { get; set; }
     public bool isMoving { get { return m_moving; } }
-    public override bool touchable { get { return true; } }
 
     public abstract ActionController actController { get; }
     public abstract int homeId { get; }
@@ -579,7 +578,7 @@ public abstract class Character : Part
             {
                 xReader.Read();
             } while (xReader.NodeType != XmlNodeType.Element);
-            ItemGoods ig = goodsPack.createItem(System.Convert.ToInt32(xReader.GetAttribute("id")));
+            ItemGoods ig = goodsPack.createItem(System.Convert.ToInt32(xReader.GetAttribute("id")), false);
             if (ig != null)
                 ig.xml_load(xReader);
         }

@@ -1322,7 +1322,7 @@ public class GameSceneStage : StageManager.Stage
     public void onSaveButtonClicked()
     {
         //切换场景为开始;
-        m_mainGame.changeStage("GameStartupStage");
+        m_mainGame.exit();
 
         Debug.Log("Save GameData Ok.");
     }

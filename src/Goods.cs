@@ -122,7 +122,7 @@ public class Goods : Part
         goodsPack.clear();
         foreach (TempData.ItemData item in td.items)
         {
-            ItemGoods ig = goodsPack.createItem(item.id);
+            ItemGoods ig = goodsPack.createItem(item.id, false);
             if (ig == null)
                 continue;
             ig.count = item.count;

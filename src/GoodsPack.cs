@@ -51,12 +51,15 @@ public class GoodsPack
         return itemList.Find(ig => ig.goodsId == goodsId);
     }
 
-    public ItemGoods createItem(int itemId)
+    /// <summary>
+    /// A piece of the item, joining a stack of it that has room unless joinStack is false.
+    /// </summary>
+    public ItemGoods createItem(int itemId, bool joinStack = true)
     {
         TBL_Item data;
         if (!TableDataManager<TBL_Item>.instance.getTbls((int)TBL_Item.Type.Item).TryGetValue(itemId, out data))
             return null;
-        if (data.StackNum > 0)
+        if (joinStack && data.StackNum > 0)
         {
             ItemGoods stack = itemList.Find(ig => ig.itemId == itemId && ig.count < data.StackNum);
             if (stack != null)

@@ -1804,6 +1804,8 @@ public class Player : Character
     }
     #region mouse response
 
+    public override bool touchable { get { return true; } }
+
     //press on self
     protected override void _onMouseDown(Vector3 pos)
     {

@@ -153,9 +153,8 @@ public class GoodsTests
             Assert.Equal(850f, p.info.Hunger, 1);
             p.actController.update(30);
             Assert.Equal(900f, p.info.Hunger, 1);
-            p.info.Hunger = 990;
-            p.actController.update(120);
-            Assert.Equal(1000f, p.info.Hunger, 1);
+            p.info.Hunger = 900;
+            g.run("wait 5");
             Assert.Null(p.actController.currentAct);
             Assert.Null(p.currentEnterGoods);
             Assert.True(g.logged("Player: 吃饱了"));

@@ -11,7 +11,11 @@ public class SceneTests
             g.newGame().run("wait 2");
             Player p = TestGame.player;
             GameSceneManager sm = TestGame.world.sceneManager;
-            g.tap(sm.currentScene.gateway.transform.position).run("wait 5");
+            // An NPC on the gateway leaves its taps to it.
+            Npc xiaoming = TestGame.world.characterManager.findNpc(2);
+            xiaoming.leaveScene(sm.currentScene);
+            xiaoming.transform.position = sm.currentScene.gateway.transform.position;
+            g.run("wait 0.02").tap(sm.currentScene.gateway.transform.position).run("wait 5");
             string screen = g.screen();
             Assert.Contains("[Text] 去商店", screen);
             Assert.Contains("[Text] 回家", screen);
