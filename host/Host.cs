@@ -160,11 +160,19 @@ public class Host
             output.WriteLine("? no active object " + name);
             return;
         }
+        // As in Unity, the mouse's left button goes down over the UI, and a click is seen a frame
+        // after its press.
         EngineHost.pointerOverUI = true;
         if (down)
+        {
+            EngineHost.MouseDown();
             EngineHost.PointerDown(go);
+            if (up)
+                EngineHost.Step(FrameTime);
+        }
         if (up)
         {
+            EngineHost.MouseUp();
             EngineHost.PointerUp(go);
             if (down)
                 EngineHost.PointerClick(go);
@@ -199,17 +207,18 @@ public class Host
             return;
         }
         string value = arg.Substring(sp + 1);
-        if (go.GetComponent<Slider>() != null)
-            go.GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture);
-        else if (go.GetComponent<Toggle>() != null)
-            go.GetComponent<Toggle>().isOn = value != "0";
-        else if (go.GetComponent<Dropdown>() != null)
-            EngineHost.SetDropdownValue(go.GetComponent<Dropdown>(), int.Parse(value));
-        else if (go.GetComponent<InputField>() != null)
-            go.GetComponent<InputField>().text = value;
-        Action<GameObject> cb;
-        if (wired.TryGetValue(go.name, out cb))
-            invoke(cb, go);
+        // A slider or toggle raises the onValueChanged the inspector wired.
+        invoke(o =>
+        {
+            if (o.GetComponent<Slider>() != null)
+                o.GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture);
+            else if (o.GetComponent<Toggle>() != null)
+                o.GetComponent<Toggle>().isOn = value != "0";
+            else if (o.GetComponent<Dropdown>() != null)
+                EngineHost.SetDropdownValue(o.GetComponent<Dropdown>(), int.Parse(value));
+            else if (o.GetComponent<InputField>() != null)
+                o.GetComponent<InputField>().text = value;
+        }, go);
     }
 
     void invoke(Action<GameObject> cb, GameObject go)
@@ -264,6 +273,9 @@ public class Host
             Slider s = go.GetComponent<Slider>();
             if (s != null)
                 output.WriteLine("[" + go.name + "] " + f(s.value) + "/" + f(s.maxValue));
+            Image img = go.GetComponent<Image>();
+            if (img != null && img.sprite != null)
+                output.WriteLine("[" + go.name + "] " + img.sprite.name);
             Dropdown d = go.GetComponent<Dropdown>();
             for (int i = 0; d != null && i < d.options.Count; i++)
                 output.WriteLine("[" + go.name + "] " + i + (i == d.value ? " * " : " ") + d.options[i].text);
@@ -278,7 +290,7 @@ public class Host
         Vector3 c = cam.transform.position;
         GameWorldManager world = GameWorldManager.instance;
         output.WriteLine("camera (" + f(c.x) + ", " + f(c.y) + ")" + (world == null ? string.Empty :
-            " world light " + f(world.worldLightValue) + " bgm " + MainGame.instance.audioPlayer.playingIndex));
+            " world light " + f(world.worldLightValue) + " bgm " + MainGame.instance.audioPlayer.playingIndex + " volume " + f(MainGame.instance.audioPlayer.GetComponent<AudioSource>().volume)));
         foreach (GameObject go in EngineHost.sceneObjects)
         {
             Part part = go.GetComponent<Part>();

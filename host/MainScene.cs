@@ -10,6 +10,7 @@ public static class MainScene
         Make.obj("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
 
         GameObject root = Make.obj("MainGame");
+        root.AddComponent<AudioSource>();
         root.AddComponent<AudioPlayer>();
         root.AddComponent<TouchEventManager>();
         MainGame game = root.AddComponent<MainGame>();
@@ -38,7 +39,9 @@ public static class MainScene
         GameWorldManager world = go.AddComponent<GameWorldManager>();
         world.system = new GameWorldManager.SystemConfig();
         world.gameTime = new GameWorldManager.GameTime();
-        Make.obj("MainLightAudioPlayer", go.transform).AddComponent<AudioPlayer>();
+        GameObject lightAudio = Make.obj("MainLightAudioPlayer", go.transform);
+        lightAudio.AddComponent<AudioSource>();
+        lightAudio.AddComponent<AudioPlayer>();
         world.worldLight = Make.obj("WorldLight", go.transform).AddComponent<Light>();
         world.sceneManager = Make.obj("GameSceneManager", go.transform).AddComponent<GameSceneManager>();
 
@@ -132,6 +135,7 @@ public static class MainScene
         uiGo.AddComponent<CanvasScaler>();
         GameSceneUI ui = uiGo.AddComponent<GameSceneUI>();
         Transform t = uiGo.transform;
+        uiGo.AddComponent<AudioSource>();
         ui.audioPlayer = uiGo.AddComponent<AudioPlayer>();
 
         ui.uiCommand = Make.ui("uiCommand", t).AddComponent<InputField>();

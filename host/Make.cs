@@ -74,7 +74,7 @@ public static class Make
     public static SpriteRenderer sprite(string name, Transform parent)
     {
         SpriteRenderer r = obj(name, parent).AddComponent<SpriteRenderer>();
-        EngineHost.SetSprite(r, new Sprite());
+        r.sprite = new Sprite();
         return r;
     }
 

@@ -27,7 +27,7 @@ public static class Prefabs
     static void spriteAsset(string path)
     {
         GameObject go = Make.asset("Sprite");
-        EngineHost.SetSprite(go.AddComponent<SpriteRenderer>(), new Sprite());
+        go.AddComponent<SpriteRenderer>().sprite = new Sprite { name = path.Substring(path.LastIndexOf('/') + 1) };
         EngineHost.RegisterPrefab(path, go);
     }
 
@@ -119,6 +119,7 @@ public static class Prefabs
 
         GameObject guide = Make.asset("GameGuide", true);
         GameGuideUI gui = guide.AddComponent<GameGuideUI>();
+        guide.AddComponent<AudioSource>();
         gui.audioPlayer = guide.AddComponent<AudioPlayer>();
         gui.uiGuideFrame = Make.ui("GuideFrame", guide.transform).AddComponent<UI_Mover>();
         gui.uiGuideFrame.moveOffset = new Vector3(0, 1080, 0);
@@ -154,12 +155,12 @@ public static class Prefabs
         Make.button("uiBackBtn", t, "返回");
         Make.button("uiExitBtn", t, "退出游戏");
         EngineHost.RegisterPrefab("Prefabs/Modules/GameSetting", go);
-        host.wired["uiSliderBgm"] = o => Make.up<GameSetting>(o).onBgmChanged();
-        host.wired["uiSliderSoundEffect"] = o => Make.up<GameSetting>(o).onSoundEffectChanged();
-        host.wired["uiSliderUIZoom"] = o => Make.up<GameSetting>(o).onUIZoomChanged();
-        host.wired["uiSliderHorizonZoom"] = o => Make.up<GameSetting>(o).onHorizonZoomChanged();
-        host.wired["uiToggleSpeedUpBottom"] = o => Make.up<GameSetting>(o).onSpeedUpBottomChanged();
-        host.wired["uiToggleGameGuide"] = o => Make.up<GameSetting>(o).onGameGuideChanged();
+        gs.uiSliderBgm.onValueChanged.AddListener(v => gs.onBgmChanged());
+        gs.uiSliderSoundEffect.onValueChanged.AddListener(v => gs.onSoundEffectChanged());
+        gs.uiSliderUIZoom.onValueChanged.AddListener(v => gs.onUIZoomChanged());
+        gs.uiSliderHorizonZoom.onValueChanged.AddListener(v => gs.onHorizonZoomChanged());
+        gs.uiToggleSpeedUpBottom.onValueChanged.AddListener(v => gs.onSpeedUpBottomChanged());
+        gs.uiToggleGameGuide.onValueChanged.AddListener(v => gs.onGameGuideChanged());
         host.wired["uiReviewGuideBtn"] = o => Make.up<GameSetting>(o).onReviewGameGuide();
         host.wired["uiBackBtn"] = o => Make.up<GameSetting>(o).onBackButtonClicked();
         host.wired["uiExitBtn"] = o => Make.up<GameSetting>(o).onExitButtonClicked();
@@ -186,31 +187,31 @@ public static class Prefabs
         trash.objBtnItem = cell;
         trash.objBtnItemSpace = space;
         trash.uiTextStoreName = Make.text("uiTextStoreName", trash.transform);
-        trash.uiBtnTrash = Make.button("uiBtnTrash", trash.transform, "扔掉");
         pages(trash.transform, "", out trash.uiGridItem, out trash.uiGridItemSpace, out trash.uiBtnTurnPageLeft, out trash.uiBtnTurnPageRight, out trash.uiTextPageNum);
         tips(trash.transform, tipsText, out trash.uiGroupTips, out trash.uiTextBoxTips);
+        trash.uiBtnTrash = Make.button("uiBtnTrash", trash.uiGroupTips, "扔掉");
 
         GameStoreUI_SellBuy sb = store<GameStoreUI_SellBuy>("GameStoreSellBuy", tipsText);
         sb.objBtnItem = cell;
         sb.objBtnItemSpace = space;
-        sb.uiBtnBuy = Make.button("uiBtnBuy", sb.transform, "买");
-        sb.uiBtnSell = Make.button("uiBtnSell", sb.transform, "卖");
         sb.uiTextStoreName_Pack = Make.text("uiTextStoreName_Pack", sb.transform);
         pages(sb.transform, "_Pack", out sb.uiGridItem_Pack, out sb.uiGridItemSpace_Pack, out sb.uiBtnTurnPageLeft_Pack, out sb.uiBtnTurnPageRight_Pack, out sb.uiTextPageNum_Pack);
         sb.uiTextStoreName_Storage = Make.text("uiTextStoreName_Storage", sb.transform);
         pages(sb.transform, "_Storage", out sb.uiGridItem_Storage, out sb.uiGridItemSpace_Storage, out sb.uiBtnTurnPageLeft_Storage, out sb.uiBtnTurnPageRight_Storage, out sb.uiTextPageNum_Storage);
         tips(sb.transform, tipsText, out sb.uiGroupTips, out sb.uiTextBoxTips);
+        sb.uiBtnBuy = Make.button("uiBtnBuy", sb.uiGroupTips, "买");
+        sb.uiBtnSell = Make.button("uiBtnSell", sb.uiGroupTips, "卖");
 
         GameStoreUI_Storage st = store<GameStoreUI_Storage>("GameStoreStorage", tipsText);
         st.objBtnItem = cell;
         st.objBtnItemSpace = space;
-        st.uiBtnDeposit = Make.button("uiBtnDeposit", st.transform, "存入");
-        st.uiBtnFetch = Make.button("uiBtnFetch", st.transform, "取出");
         st.uiTextStoreName_Pack = Make.text("uiTextStoreName_Pack", st.transform);
         pages(st.transform, "_Pack", out st.uiGridItem_Pack, out st.uiGridItemSpace_Pack, out st.uiBtnTurnPageLeft_Pack, out st.uiBtnTurnPageRight_Pack, out st.uiTextPageNum_Pack);
         st.uiTextStoreName_Storage = Make.text("uiTextStoreName_Storage", st.transform);
         pages(st.transform, "_Storage", out st.uiGridItem_Storage, out st.uiGridItemSpace_Storage, out st.uiBtnTurnPageLeft_Storage, out st.uiBtnTurnPageRight_Storage, out st.uiTextPageNum_Storage);
         tips(st.transform, tipsText, out st.uiGroupTips, out st.uiTextBoxTips);
+        st.uiBtnDeposit = Make.button("uiBtnDeposit", st.uiGroupTips, "存入");
+        st.uiBtnFetch = Make.button("uiBtnFetch", st.uiGroupTips, "取出");
     }
 
     static T store<T>(string name, Text tipsText) where T : GameStoreUIBase

@@ -27,7 +27,7 @@ public class GameEvent : MonoBehaviour
     private Player m_target;
 
     public TBL_Event data { get; set; }
-    public Sprite mainImage { get; set; }
+    public Sprite mainImage { set { uiImage.sprite = value; } }
     public string mainTitle { set { uiTitle.text = value; } }
     public string mainText { set { uiText.text = value; } }
     public string Author { set { uiAuthor.text = value; } }

@@ -261,6 +261,9 @@ public class GameSetting : MonoBehaviour
     private void _onReviewGameGuideEnded()
     {
         m_reviewGameGuideFlag = false;
+        // The guide unpaused on its end; the open settings keep the game held.
+        if (m_opened)
+            m_world.system.pause = true;
     }
 
     /// <summary>

@@ -90,7 +90,8 @@ public class GameStoreUI_Pack : GameStoreUIBase
 
     protected override void _onCloseBtnClicked()
     {
+        // Opened from the HUD, not by an action: closing leaves the player's action running.
         m_pack.releaseEvent(_onItemUpdate, _onItemUpdate);
-        base._onCloseBtnClicked();
+        Destroy(gameObject);
     }
 }

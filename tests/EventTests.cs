@@ -23,7 +23,7 @@ public class EventTests
             Assert.Contains("[uiTitle] 捡到钱包", screen);
             Assert.Contains("[uiText] 路边有一个钱包.", screen);
             Assert.Equal(1, p.flagData.eventCount[1]);
-            Assert.NotNull(TestGame.world.eventManager.m_currentEvent.mainImage);
+            Assert.Contains("[uiImage] wallet", screen);
             g.run("click uiEndingGroup");
             Assert.Equal(5200f, p.info.Happiness);
             Assert.True(g.logged("Player: 谢谢.") || g.logged("Player: 太好了!"));

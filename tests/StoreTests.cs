@@ -35,6 +35,7 @@ public class StoreTests
         using (var g = new TestGame(guide: false))
         {
             g.newGame();
+            TestGame.player.immediatelyMoveTo(2020, 1, 1010);
             for (int i = 0; i < 9; ++i)
                 g.run("type item 3");
             g.run("click uiGoodsPackBtn", "wait 0.1");
@@ -48,6 +49,8 @@ public class StoreTests
             Assert.DoesNotContain("[Text] >", screen);
             g.run("click uiBtnClose", "wait 0.1");
             Assert.DoesNotContain("uiTextPageNum", g.screen());
+            // The pack, opened from the HUD, leaves the meal running.
+            Assert.Equal(1010, TestGame.player.actController.currentAct.data.ActionId);
             g.run("click uiGoodsPackBtn", "wait 0.1");
             Assert.Contains("[uiTextPageNum] 1", g.screen());
         }
@@ -81,10 +84,13 @@ public class StoreTests
             g.newGame().run("type hour 10", "type scene 2001", "wait 2.5");
             Player p = TestGame.player;
             p.immediatelyMoveTo(2100, 1, 1070);
-            g.run("wait 0.1", "click 玩具车", "click uiBtnBuy");
+            g.run("wait 0.1");
+            Assert.DoesNotContain("[Text] 买", g.screen());
+            g.run("click 玩具车", "click uiBtnBuy");
             Assert.True(g.logged("= =!钱不够..."));
-            g.run("type money 100", "click 玩具车", "click uiBtnBuy");
+            g.run("type money 100", "click 玩具车", "click uiBtnBuy", "click uiBtnBuy");
             Assert.Equal(70f, p.money);
+            Assert.False(g.logged("Exception"));
             Assert.NotNull(p.findItem(2));
             g.run("type item 4", "wait 0.1", "click 旧报纸", "click uiBtnSell");
             Assert.True(g.logged("这家店不收这个..."));

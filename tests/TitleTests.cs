@@ -54,13 +54,18 @@ public class TitleTests
             Assert.Contains("MovieTexture", g.screen());
             g.run("wait 101");
             Assert.DoesNotContain("MovieTexture", g.screen());
+            // A click on 新游戏 is a mouse press too: it closes the movie, which is gone back at the title.
+            g.run("wait 13");
+            Assert.Contains("MovieTexture", g.screen());
+            g.run("click uiNewGameBtn", "wait 1", "type exit", "wait 1");
+            Assert.DoesNotContain("MovieTexture", g.screen());
         }
     }
 
     [Fact]
     public void SettingsPauseFollowTheSlidersAndAreSavedOnClose()
     {
-        using (var g = new TestGame())
+        using (var g = new TestGame(guide: false))
         {
             g.run("click uiNewGameBtn", "cancel");
             Assert.True(TestGame.world.system.pause);
@@ -71,12 +76,18 @@ public class TitleTests
             Assert.True(TestGame.world.system.ui_speedUpBottom);
             g.run("click uiBackBtn");
             Assert.False(TestGame.world.system.pause);
+            g.run("wait 7");
+            Assert.Equal(0.4f, MainGame.instance.audioPlayer.GetComponent<AudioSource>().volume, 3);
             string ini = File.ReadAllText("GameData/config.ini");
             Assert.Contains("bgm = 4", ini);
             Assert.Contains("speedUpBottom = 1", ini);
 
             g.run("click uiGameSettingBtn", "click uiReviewGuideBtn");
             Assert.Contains("[Page1]", g.screen());
+            // The guide's end leaves the game held while the settings stay open.
+            g.run("wait 2", "click 下一页", "wait 1", "click 下一页", "click 下一页", "wait 2");
+            Assert.DoesNotContain("[Page1]", g.screen());
+            Assert.True(TestGame.world.system.pause);
             g.run("click uiExitBtn");
             Assert.True(g.host.quit);
         }
@@ -97,8 +108,13 @@ public class TitleTests
             Assert.Equal(2f, s.uiSliderUIZoom.value);
             Assert.Equal(0.5f, s.uiSliderHorizonZoom.value);
             Assert.True(s.uiToggleSpeedUpBottom.isOn);
-            // The loaded values reach the world when a game starts.
-            g.run("click uiNewGameBtn");
+            // The loaded values reach their labels and the world at once.
+            g.run("cancel");
+            string screen = g.screen();
+            Assert.Contains("[uiTextBgm] 10", screen);
+            Assert.Contains("[uiTextSoundEffect] 0", screen);
+            Assert.Contains("[uiTextUIZoom] 2", screen);
+            Assert.Contains("[uiTextHorizonZoom] 0.5", screen);
             Assert.True(TestGame.world.system.ui_speedUpBottom);
             Assert.False(TestGame.world.system.ui_newGameGuide);
             Assert.Equal(1f, TestGame.world.system.audio_BgmVolume);

@@ -119,7 +119,7 @@ public sealed class AudioSource : Behaviour
 
     internal AudioSource() { }
 
-    public float volume { set => m_volume = value; }
+    public float volume { get => m_volume; set => m_volume = value; }
 
     public void Stop() { m_playing = false; }
 

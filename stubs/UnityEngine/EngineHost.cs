@@ -164,8 +164,6 @@ public static class EngineHost
 
     public static void SetColliderSize(BoxCollider2D c, Vector2 size) { c.m_size = size; }
 
-    public static void SetSprite(SpriteRenderer r, Sprite s) { r.m_sprite = s; }
-
     // The selected index, clamped to the options, as Dropdown.value's setter does.
     public static void SetDropdownValue(Dropdown d, int index)
     {

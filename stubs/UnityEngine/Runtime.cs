@@ -219,6 +219,7 @@ internal static class Runtime
         var pairs = new List<(GameObject src, GameObject dst)>();
         GameObject clone = CloneTree(root, null, map, pairs);
         clone.m_name = root.m_name + "(Clone)";
+        s_cloneMap = map;
         foreach (var (src, dst) in pairs)
             for (int i = 1; i < src.m_components.Count; i++)
             {
@@ -227,9 +228,26 @@ internal static class Runtime
                 ((Component)to).CopyFrom(from);
                 CopyFields(from, to, from.GetType(), map, 0);
             }
+        s_cloneMap = null;
         foreach (var (_, dst) in pairs)
             foreach (Component c in dst.m_components.ToArray()) TryAwake(c);
         return map[original];
+    }
+
+    static Dictionary<Object, Object> s_cloneMap;
+
+    // A listener copied into a clone: one aimed at an object of the original, or a closure holding
+    // such objects, is aimed at the clone's counterparts.
+    internal static Delegate RemapTarget(Delegate d)
+    {
+        object target = d.Target;
+        if (s_cloneMap is null || target is null) return d;
+        if (target is Object o)
+            return s_cloneMap.TryGetValue(o, out Object mapped) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d;
+        object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+        foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            if (f.GetValue(target) is Object fo && s_cloneMap.TryGetValue(fo, out Object fm)) f.SetValue(copy, fm);
+        return Delegate.CreateDelegate(d.GetType(), copy, d.Method);
     }
 
     static GameObject CloneTree(GameObject src, GameObject parent, Dictionary<Object, Object> map, List<(GameObject, GameObject)> pairs)

@@ -15,8 +15,13 @@ namespace UnityEngine.Events
 
         internal void Invoke(T0 arg) { foreach (UnityAction<T0> c in m_calls.ToArray()) c(arg); }
 
-        // Listeners travel into clones, as the inspector's persistent listeners would.
-        internal void CopyFrom(UnityEvent<T0> src) { m_calls.Clear(); m_calls.AddRange(src.m_calls); }
+        // Listeners travel into clones, as the inspector's persistent listeners would, aimed at the
+        // clone's own objects.
+        internal void CopyFrom(UnityEvent<T0> src)
+        {
+            m_calls.Clear();
+            foreach (UnityAction<T0> c in src.m_calls) m_calls.Add((UnityAction<T0>)Runtime.RemapTarget(c));
+        }
     }
 }
 
@@ -36,7 +41,13 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
+        internal Sprite m_sprite;
+
         protected Image() { }
+
+        public Sprite sprite { get => m_sprite; set => m_sprite = value; }
+
+        internal override void CopyFrom(Component src) { base.CopyFrom(src); m_sprite = ((Image)src).m_sprite; }
     }
 
     public class Text : Graphic
@@ -74,20 +85,43 @@ namespace UnityEngine.UI
     public class Toggle : Selectable
     {
         internal bool m_isOn;
+        internal readonly ToggleEvent m_onValueChanged = new ToggleEvent();
 
         protected Toggle() { }
 
-        public bool isOn { get => m_isOn; set => m_isOn = value; }
+        public ToggleEvent onValueChanged => m_onValueChanged;
 
-        internal override void CopyFrom(Component src) { base.CopyFrom(src); m_isOn = ((Toggle)src).m_isOn; }
+        // Raises onValueChanged when the value changes, as Unity does.
+        public bool isOn
+        {
+            get => m_isOn;
+            set
+            {
+                if (m_isOn == value) return;
+                m_isOn = value;
+                m_onValueChanged.Invoke(value);
+            }
+        }
+
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        internal override void CopyFrom(Component src)
+        {
+            base.CopyFrom(src);
+            m_isOn = ((Toggle)src).m_isOn;
+            m_onValueChanged.CopyFrom(((Toggle)src).m_onValueChanged);
+        }
     }
 
     public class Slider : Selectable
     {
         internal float m_min, m_max = 1f, m_value;
         internal bool m_wholeNumbers;
+        internal readonly SliderEvent m_onValueChanged = new SliderEvent();
 
         protected Slider() { }
+
+        public SliderEvent onValueChanged => m_onValueChanged;
 
         public float maxValue => m_max;
 
@@ -96,8 +130,16 @@ namespace UnityEngine.UI
         public virtual float value
         {
             get => m_wholeNumbers ? (float)Math.Round(m_value) : m_value;
-            set => m_value = Clamp(value);
+            set
+            {
+                float v = Clamp(value);
+                if (v == m_value) return;
+                m_value = v;
+                m_onValueChanged.Invoke(v);
+            }
         }
+
+        public class SliderEvent : UnityEvent<float> { }
 
         internal float Clamp(float v)
         {
@@ -111,6 +153,7 @@ namespace UnityEngine.UI
             base.CopyFrom(src);
             var s = (Slider)src;
             m_min = s.m_min; m_max = s.m_max; m_value = s.m_value; m_wholeNumbers = s.m_wholeNumbers;
+            m_onValueChanged.CopyFrom(s.m_onValueChanged);
         }
     }
 
