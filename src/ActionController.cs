@@ -17,6 +17,7 @@ public abstract class ActionController
     private event onActionEnded _onActionEndedEvent;
 
     protected Action m_currentAct;
+    private bool m_locked;
     /// <summary>Game seconds per action cycle.</summary>
     protected float actFrequency = 60f;
 
@@ -29,7 +30,7 @@ public abstract class ActionController
     public Action currentAct { get { return m_currentAct; } }
 
     /// <summary>While locked (a scene change) no action starts and none is updated.</summary>
-    public bool locked { get; set; }
+    public bool locked { get { return m_locked; } set { m_locked = value; } }
 
     public void registerActionStartEvent(onActionStart del) { _onActionStartEvent += del; }
     public void registerActionEndedEvent(onActionEnded del) { _onActionEndedEvent += del; }

@@ -45,6 +45,8 @@ public abstract class Character : Part
     private int m_sayPriority;
     private float m_thinkTimer;
     private bool m_loadingPack;
+    private Goods m_currentEnterGoods;
+    private UserPlace m_targetPlace;
 
     public Character()
     {
@@ -73,8 +75,8 @@ public abstract class Character : Part
         }
     }
 
-    public Goods currentEnterGoods { get; set; }
-    public UserPlace targetPlace { get; set; }
+    public Goods currentEnterGoods { get { return m_currentEnterGoods; } set { m_currentEnterGoods = value; } }
+    public UserPlace targetPlace { get { return m_targetPlace; } set { m_targetPlace = value; } }
     public bool isMoving { get { return m_moving; } }
 
     public abstract ActionController actController { get; }

@@ -25,8 +25,9 @@ public class GameEvent : MonoBehaviour
 
     private List<Result> m_results = new List<Result>();
     private Player m_target;
+    private TBL_Event m_data;
 
-    public TBL_Event data { get; set; }
+    public TBL_Event data { get { return m_data; } set { m_data = value; } }
     public Sprite mainImage { set { uiImage.sprite = value; } }
     public string mainTitle { set { uiTitle.text = value; } }
     public string mainText { set { uiText.text = value; } }

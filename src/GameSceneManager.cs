@@ -21,8 +21,11 @@ public class GameSceneManager : MonoBehaviour
 
     public Dictionary<string, GameScene> scenes = new Dictionary<string, GameScene>();
 
-    public GameScene currentScene { get; private set; }
-    public string defaultScene { get; set; }
+    private GameScene m_currentScene;
+    private string m_defaultScene;
+
+    public GameScene currentScene { get { return m_currentScene; } }
+    public string defaultScene { get { return m_defaultScene; } set { m_defaultScene = value; } }
 
     public void registerSceneEvent(onSceneEvent before, onSceneEvent after)
     {
@@ -122,7 +125,7 @@ public class GameSceneManager : MonoBehaviour
             return false;
         if (_beforeSceneChangeEvent != null)
             _beforeSceneChangeEvent();
-        currentScene = scene;
+        m_currentScene = scene;
         if (_onSceneChangedEvent != null)
             _onSceneChangedEvent();
         return true;
@@ -133,7 +136,7 @@ public class GameSceneManager : MonoBehaviour
     /// </summary>
     public void init(bool isNewGame)
     {
-        currentScene = null;
+        m_currentScene = null;
         if (!isNewGame)
             return;
         foreach (GameScene scene in scenes.Values)
@@ -142,7 +145,7 @@ public class GameSceneManager : MonoBehaviour
 
     public void release()
     {
-        currentScene = null;
+        m_currentScene = null;
     }
 
     public void onGameStart(bool isNewGame)

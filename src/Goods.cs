@@ -54,13 +54,14 @@ public class Goods : Part
     private List<int> m_tempConditionList = new List<int>();
     private GameStoreUIBase m_storeUI;
     private float m_initDurability;
+    private Goods m_manager;
 
     public Goods()
     {
         m_type = Type.GOODS;
     }
 
-    public Goods manager { get; set; }
+    public Goods manager { get { return m_manager; } set { m_manager = value; } }
     public override bool touchable { get { return true; } }
     public override System.Type tempDataType { get { return typeof(TempData); } }
 

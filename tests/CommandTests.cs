@@ -14,6 +14,10 @@ public class CommandTests
             Assert.Equal(10f, w.system.rate_gameTime);
             g.run("type speed 1", "type age 5");
             Assert.Equal(5f, p.info.Age);
+            g.run("type item 3");
+            Assert.NotNull(p.findItem(3));
+            g.run("type scene 2001", "wait 2");
+            Assert.Equal(2001, w.sceneManager.currentScene.sceneID);
             g.run("type minute 30");
             Assert.Equal(30, w.gameTime.minute);
             g.run("type hour 9");
@@ -37,12 +41,9 @@ public class CommandTests
             g.run("type buff 301", "type event 3");
             Assert.Equal(1, p.buffController.getBuffCount(301));
             Assert.True(w.eventManager.onEvent);
-            while (w.eventManager.onEvent)
-                g.run("click uiEndingGroup");
-            g.run("type item 3");
-            Assert.NotNull(p.findItem(3));
-            g.run("type scene 2001", "wait 2");
-            Assert.Equal(2001, w.sceneManager.currentScene.sceneID);
+            GameEvent rain = w.eventManager.m_currentEvent;
+            g.run("click uiEndingGroup");
+            Assert.True(rain == null);
             g.run("type exit");
             Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
         }

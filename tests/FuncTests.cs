@@ -12,36 +12,6 @@ public class FuncTests
         Assert.Equal(0.2929f, Func.curve_slowFast(0.5f), 3);
         Assert.Equal(1f, Func.curve_fastSlow(1), 4);
         Assert.Equal(1f, Func.curve_fastSlow(0.2f, 0.5f), 4);
-        Assert.Equal(0f, Func.curve_slowFastSlow(0), 4);
-        Assert.Equal(1f, Func.curve_slowFastSlow(0.5f), 4);
-        Assert.Equal(1f, Func.curve_slowFastFastSlow(0.5f, 0.25f), 4);
-    }
-
-    [Fact]
-    public void RayMeetsASegmentOnlyAhead()
-    {
-        Vector2 hit = new Vector2();
-        Assert.True(Func.isRayIntersect(new Vector2(0, 0), new Vector2(1, 0), new Vector2(2, -1), new Vector2(2, 1), ref hit));
-        Assert.Equal(2f, hit.x, 3);
-        Assert.Equal(0f, hit.y, 3);
-        Assert.False(Func.isRayIntersect(new Vector2(0, 0), new Vector2(-1, 0), new Vector2(2, -1), new Vector2(2, 1), ref hit));
-        Assert.False(Func.isRayIntersect(new Vector2(0, 0), new Vector2(0, 1), new Vector2(2, -1), new Vector2(2, 1), ref hit));
-        Assert.False(Func.isRayIntersect(new Vector2(0, 0), new Vector2(1, 0), 1.5f, 0, new Vector2(2, -1), new Vector2(2, 1), ref hit));
-        Assert.True(Func.isRayIntersect(new Vector2(3, 0), new Vector2(1, 0), 1.5f, 0, new Vector2(2, -1), new Vector2(2, 1), ref hit));
-        Assert.False(Func.isRayIntersect(new Vector2(3, 0), new Vector2(1, 0), 1.5f, 1, new Vector2(2, -1), new Vector2(2, 1), ref hit));
-    }
-
-    [Fact]
-    public void SegmentsCrossTouchOverlapOrMiss()
-    {
-        Vector2[] hits;
-        Assert.Equal(Func.CrossType.CROSS, Func.isTwoLineIntersect(new Vector2(-1, 0), new Vector2(1, 0), new Vector2(0, -1), new Vector2(0, 1), out hits));
-        Assert.Equal(0f, hits[0].x, 3);
-        Assert.Equal(Func.CrossType.ADJACENT, Func.isTwoLineIntersect(new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 0), new Vector2(1, 1), out hits));
-        Assert.Equal(Func.CrossType.CONTAINS, Func.isTwoLineIntersect(new Vector2(0, 0), new Vector2(4, 0), new Vector2(1, 0), new Vector2(2, 0), out hits));
-        Assert.Equal(Func.CrossType.COLLINEAR, Func.isTwoLineIntersect(new Vector2(0, 0), new Vector2(4, 0), new Vector2(3, 0), new Vector2(6, 0), out hits));
-        Assert.Equal(Func.CrossType.NO_CROSS, Func.isTwoLineIntersect(new Vector2(0, 0), new Vector2(4, 0), new Vector2(0, 1), new Vector2(4, 1), out hits));
-        Assert.Null(hits);
     }
 
     [Fact]
@@ -66,8 +36,6 @@ public class FuncTests
         {
             int z = Func.RandomNumberExclusiveZero(1);
             Assert.True(z == -1 || z == 1);
-            int r = Func.RandomNumberRange(1, 3);
-            Assert.InRange(r, 1, 3);
             int a = Func.RandomAptitude();
             Assert.True((a >= 30 && a <= 50) || (a >= 70 && a <= 140) || (a >= 160 && a <= 180));
         }

@@ -12,15 +12,21 @@ public class SaveTests
         string scene;
         using (var g = new TestGame(guide: false))
         {
-            g.newGame().run("wait 2", "type money 55", "type item 2", "type buff 301", "type buff 601 3", "type event 1", "click uiEndingGroup");
+            g.newGame().run("wait 2");
             Player p = TestGame.player;
+            p.info.Happiness = 5000;
+            g.run("type money 55", "type item 2", "type buff 601 3", "type event 1", "click uiEndingGroup");
             // Six apples less one fill two stacks, 4 and 1: one pair goes to the box, one stays.
             string[] twoStacks = { "type item 1", "type item 1", "type item 1", "type item 1", "type item 1", "type item 1", "type item - 1" };
             g.run(twoStacks);
             p.immediatelyMoveTo(2110, 1, 1050);
             g.run("wait 0.1", "click 苹果 x4", "click uiBtnDeposit", "click 苹果", "click uiBtnDeposit", "click uiBtnClose", "type hour 19", "wait 0.5");
             g.run(twoStacks);
-            TestGame.world.characterManager.findNpc(2).leaveScene(TestGame.world.sceneManager.findScene(2001));
+            g.run("type buff 301");
+            // 小明, put in the shop away from its gateway, is there still when the game goes on.
+            Npc xiaoming = TestGame.world.characterManager.findNpc(2);
+            xiaoming.leaveScene(TestGame.world.sceneManager.findScene(2001));
+            xiaoming.transform.position = new Vector3(405, -2, -1);
             home = p.subInfo.homeId;
             happiness = p.info.Happiness;
             x = p.transform.position.x;
@@ -45,31 +51,15 @@ public class SaveTests
             Assert.Equal(1, p.flagData.eventCount[1]);
             Assert.Equal(3, p.buffController.getBuffCount(601));
             Assert.Equal(1, p.buffController.getBuffCount(501));
+            // A loaded buff undoes what it applied.
+            g.run("type buff -301");
+            Assert.Equal(happiness - 500, p.info.Happiness);
             Assert.NotNull(p.findItem(2));
             Assert.Equal(new[] { 4, 1 }, p.goodsPack.itemList.FindAll(i => i.itemId == 1).ConvertAll(i => i.count));
             Assert.Equal(2001, w.characterManager.findNpc(2).locatedScene.sceneID);
             Goods box = w.sceneManager.currentScene.findGoods(2110, 1);
             Assert.Equal(new[] { 4, 1 }, box.goodsPack.itemList.FindAll(i => i.itemId == 1).ConvertAll(i => i.count));
             Assert.True(w.sceneManager.currentScene.GetComponentInChildren<LightController>().gameLight.enabled);
-        }
-    }
-
-    [Fact]
-    public void ALoadedBuffUndoesWhatItApplied()
-    {
-        using (var g = new TestGame(guide: false))
-        {
-            g.newGame();
-            TestGame.player.info.Happiness = 5000;
-            g.run("type buff 301", "type exit");
-        }
-        using (var g = new TestGame(keepSave: true, guide: false))
-        {
-            g.run("click uiOldGameBtn");
-            Player p = TestGame.player;
-            Assert.Equal(5500f, p.info.Happiness);
-            g.run("type buff -301");
-            Assert.Equal(5000f, p.info.Happiness);
         }
     }
 

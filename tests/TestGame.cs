@@ -9,12 +9,22 @@ using Xunit;
 static class TestSetup
 {
     /// <summary>
-    /// DataPathManager keeps the paths it first sees, so the Assets folder is set before any test.
+    /// The tests run in a temporary folder holding a copy of Assets, as the host finds it from
+    /// there, so that the editor's saves leave the shipped scenes alone.
     /// </summary>
     [System.Runtime.CompilerServices.ModuleInitializer]
     internal static void init()
     {
-        EngineHost.dataPath = Host.findAssets();
+        string from = Host.findAssets();
+        string root = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(root, "Assets", Path.GetRelativePath(from, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to);
+        }
+        Directory.SetCurrentDirectory(root);
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(root, true);
     }
 }
 

@@ -16,6 +16,10 @@ public class TitleTests
             Assert.Equal(5, TestGame.world.sceneManager.scenes.Count);
             Assert.Equal(2, TestGame.world.characterManager.npcList.Count);
             Assert.True(File.Exists("GameData/config.ini"));
+
+            Assert.False(MainGame.instance.changeStage("SceneTestStage"));
+            Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
+            Assert.True(g.logged("Not found stage! :SceneTestStage"));
         }
     }
 

@@ -19,7 +19,7 @@ public class Transform : Component, IEnumerable
 
     internal struct Affine
     {
-        public double a, b, c, d, tx, ty, tz, sz, ang;
+        public double a, b, c, d, tx, ty, tz, sz;
         public static Affine Identity => new Affine { a = 1, d = 1, sz = 1 };
     }
 
@@ -36,7 +36,6 @@ public class Transform : Component, IEnumerable
             ty = p.b * m_pos.x + p.d * m_pos.y + p.ty,
             tz = p.tz + p.sz * m_pos.z,
             sz = p.sz * m_scale.z,
-            ang = p.ang + m_angle,
         };
     }
 
