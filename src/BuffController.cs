@@ -197,7 +197,7 @@ public class BuffController{
 	
 	/// <summary>
 	/// Rebuilds the class map first, then fills the list and id map from it; unknown ids are
-	/// skipped but their XML is left unread.
+	/// skipped with their XML, and a class left with no buff is dropped.
 	/// </summary>
 	public bool xml_load(XmlReader xReader){
 		Dictionary<int, TBL_Buff> tbls = TableDataManager<TBL_Buff>.instance.getTbls(DataTableType.buff);
@@ -231,6 +231,7 @@ public class BuffController{
 				int id = System.Convert.ToInt32(xReader.GetAttribute("id"));
 				TBL_Buff table;
 				if(!tbls.TryGetValue(id,out table)){
+					xReader.ReadSubtree().Close();
 					continue;
 				}
 				// onLoad true avoids reapplying effects; saved AttributeData is restored instead
@@ -239,6 +240,8 @@ public class BuffController{
 				buff.xml_load(xReader);
 				m_buffClass[classId].Add( buff );
 			}
+			if(m_buffClass[classId].Count == 0)
+				m_buffClass.Remove(classId);
 		}
 
 		foreach(int classId in m_buffClass.Keys){

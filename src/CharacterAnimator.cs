@@ -227,6 +227,8 @@ public class CharacterAnimator : MonoBehaviour {
 		SpriteRenderer faceFr = PrefabFactory.instance.create<SpriteRenderer>( path + 0 );	//0为正面，1为侧面
 		SpriteRenderer faceBa = PrefabFactory.instance.create<SpriteRenderer>( path + 1 );
 		if( faceFr == null ){
+			if( faceBa != null )
+				DestroyImmediate( faceBa.gameObject );
 			return false;
 		}
 		// Both sprites are needed; a lone front instance is destroyed so nothing is left behind.

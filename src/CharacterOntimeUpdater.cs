@@ -237,7 +237,7 @@ public class CharacterOntimeUpdater {
 		m_character.info.Hunger = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Hunger , map[index].Hunger/60.0f * gameDeltaTime );
 		m_character.info.Sleep = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Sleep , map[index].Sleep/60.0f * gameDeltaTime);
 		m_character.info.Clean = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Clean , map[index].Clean/60.0f * gameDeltaTime);
-		Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Amusement , 0.0f );
+		m_character.info.Amusement = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Amusement , map[index].Amusement/60.0f * gameDeltaTime );
 		
 		// Feeling drifts toward 500 from either side.
 		if(m_character.info.Feeling<=500)

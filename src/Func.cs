@@ -316,13 +316,13 @@ public static class Func
 
             if (isPointInLine(c, a, b))
             {
-                intersections = new Vector2[] { c, b };
+                intersections = new Vector2[] { c, isPointInLine(b, c, d) ? b : a };
                 return CrossType.COLLINEAR;
             }
 
             if (isPointInLine(d, a, b))
             {
-                intersections = new Vector2[] { d, a };
+                intersections = new Vector2[] { d, isPointInLine(a, c, d) ? a : b };
                 return CrossType.COLLINEAR;
             }
 
@@ -349,7 +349,7 @@ public static class Func
 
     public static void xml_load(string filename, ref System.Object obj)
     {
-        XmlTextReader xml = new XmlTextReader(filename);
+        using XmlTextReader xml = new XmlTextReader(filename);
         // Null resolver keeps the reader from fetching external DTDs or entities.
         xml.XmlResolver = null;
         // The serializer type comes from the object passed in, so obj must be non-null and of the
@@ -361,7 +361,7 @@ public static class Func
 
     public static void xml_save(string filename, System.Object obj)
     {
-        XmlTextWriter xml = new XmlTextWriter(filename, null);
+        using XmlTextWriter xml = new XmlTextWriter(filename, null);
         XmlSerializer xs1 = new XmlSerializer(obj.GetType());
         xs1.Serialize(xml, obj);
         xml.Close();

@@ -99,7 +99,7 @@ public class GameAside : MonoBehaviour
         if (asideCurtainDataList.Count > 0)
         {
             // Curtains built from data replace any found in the hierarchy; entries with no text
-            // are skipped but still pass their data index.
+            // are skipped, and each curtain gets its place in the list.
             clear();
             for (int i = 0; i < asideCurtainDataList.Count; ++i)
             {
@@ -108,7 +108,7 @@ public class GameAside : MonoBehaviour
                     continue;
 
                 AsideCurtain asideCurtain = Instantiate<AsideCurtain>(prefabAsideCurtain);
-                asideCurtain.setGameAside(this, i);
+                asideCurtain.setGameAside(this, m_asideCurtainList.Count);
                 asideCurtain.registerEvent(_onCurtainLeave, _onCurtainDestroy);
                 asideCurtain.color = curtainData.color;
                 asideCurtain.GetComponent<VerticalLayoutGroup>().spacing = curtainData.spacing;

@@ -165,7 +165,7 @@ public class GameEventManager
         var img = PrefabFactory.instance.create<UnityEngine.SpriteRenderer>(DataPathManager.resPrefabLoadPath + "Sprites/Event/" + ed.ImageName);
         if(img == null)
         {
-            UnityEngine.Object.DestroyImmediate(m_currentEvent);
+            UnityEngine.Object.DestroyImmediate(m_currentEvent.gameObject);
             m_currentEvent = null;
             return false;
         }

@@ -225,6 +225,9 @@ public class GameSceneStage : StageManager.Stage
         // Leaving mid-transition drops the fade state; the curtain's current alpha is not reset
         // here.
         m_changeSceneState = ChangeSceneState.Null;
+        m_openCurtainTimer = m_closeCurtainTimer = 0;
+        m_actUIlocked = false;
+        m_player.actController.locked = false;
 
         gameUI.uiTextRoller.clear();
         // 清空特殊按钮按下的状态

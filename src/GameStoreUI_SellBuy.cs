@@ -391,11 +391,13 @@ public class GameStoreUI_SellBuy : GameStoreUIBase
         m_currentPageNum_Pack--;
         m_needUpdatePackUI = true;
 
-        m_currentItem = null;
-        // The detail box closes only if it was showing an item from this side; m_currentItem is
-        // cleared either way.
+        // The detail box closes, and m_currentItem is cleared, only if it was showing an item
+        // from this side.
         if (uiBtnSell.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     void _onTurnPageRightBtnClicked_Pack()
@@ -403,9 +405,11 @@ public class GameStoreUI_SellBuy : GameStoreUIBase
         m_currentPageNum_Pack++;
         m_needUpdatePackUI = true;
 
-        m_currentItem = null;
         if (uiBtnSell.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     void _onTurnPageLeftBtnClicked_Storage()
@@ -413,9 +417,11 @@ public class GameStoreUI_SellBuy : GameStoreUIBase
         m_currentPageNum_Storage--;
         m_needUpdateStorageUI = true;
 
-        m_currentItem = null;
         if (uiBtnBuy.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     void _onTurnPageRightBtnClicked_Storage()
@@ -423,9 +429,11 @@ public class GameStoreUI_SellBuy : GameStoreUIBase
         m_currentPageNum_Storage++;
         m_needUpdateStorageUI = true;
 
-        m_currentItem = null;
         if (uiBtnBuy.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     protected override void _onCloseBtnClicked()

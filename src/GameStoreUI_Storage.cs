@@ -325,11 +325,13 @@ public class GameStoreUI_Storage : GameStoreUIBase
         m_currentPageNum_Pack--;
         m_needUpdatePackUI = true;
 
-        m_currentItem = null;
-        // The detail box closes only when it is showing a pack item; m_currentItem is cleared
-        // either way.
+        // The detail box closes, and m_currentItem is cleared, only when it is showing a pack
+        // item.
         if (uiBtnDeposit.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     void _onTurnPageRightBtnClicked_Pack()
@@ -337,9 +339,11 @@ public class GameStoreUI_Storage : GameStoreUIBase
         m_currentPageNum_Pack++;
         m_needUpdatePackUI = true;
 
-        m_currentItem = null;
         if (uiBtnDeposit.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     void _onTurnPageLeftBtnClicked_Storage()
@@ -347,10 +351,12 @@ public class GameStoreUI_Storage : GameStoreUIBase
         m_currentPageNum_Storage--;
         m_needUpdateStorageUI = true;
 
-        m_currentItem = null;
         // The detail box closes only when it is showing a storage item.
         if (uiBtnFetch.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     void _onTurnPageRightBtnClicked_Storage()
@@ -358,9 +364,11 @@ public class GameStoreUI_Storage : GameStoreUIBase
         m_currentPageNum_Storage++;
         m_needUpdateStorageUI = true;
 
-        m_currentItem = null;
         if (uiBtnFetch.isActiveAndEnabled)
+        {
+            m_currentItem = null;
             uiGroupTips.gameObject.SetActive(false);
+        }
     }
 
     protected override void _onCloseBtnClicked()

@@ -459,7 +459,7 @@ public class MainGame : StageManager {
 	/// </summary>
 	public void xml_saveGameData() {
 		string xmlPath = DataPathManager.saveData + "data.sav";
-		XmlTextWriter xWrite = new XmlTextWriter(xmlPath, null);
+		using XmlTextWriter xWrite = new XmlTextWriter(xmlPath, null);
 		//设置XmlTextWriter的输出格式
 		xWrite.Formatting = Formatting.Indented;
 		//开始写入数据文件

@@ -966,7 +966,7 @@ public class Player : Character
             // 30, ReviseMin 20 and a change of -15 end at 20.
             if (afterModifyValue <= ReviseMin && value > ReviseMin)
             {
-                ModifyValue = value - ReviseMin;
+                ModifyValue = ReviseMin - value;
                 afterModifyValue = ReviseMin;
             }
             else if (value < ReviseMin)
@@ -1310,6 +1310,9 @@ public class Player : Character
         ItemList = turnedInt;
         turnedInt = new List<int> { ItemDurability1, ItemDurability2, ItemDurability3 };
         DurabilityList = turnedInt;
+        for (int i = ItemList.Count - 1; i >= 0; i--)
+            if (ItemList[i] == 0 && ModifyType != (int)CharacterData.AttributeFunctionModifyType.DestroyItemFromPack)
+                DurabilityList.RemoveAt(i);
         ItemList = Func.RemoveAllZeroFormIntList(ItemList);
         if (ModifyType == (int)CharacterData.AttributeFunctionModifyType.CreateItemToPack)
         {
@@ -1317,7 +1320,7 @@ public class Player : Character
             {
                 ItemGoods onlyGoods = createItem(ItemList[i]);
                 // A durability entry of 0 keeps the new item's default durability. Entries line up
-                // with the item ids by position before zeros are removed.
+                // with the item ids by position; the slots of zero ids were removed above.
                 if (onlyGoods != null && DurabilityList[i] != 0)
                 {
                     onlyGoods.durability = onlyGoods.itemData.Durability * DurabilityList[i] / 100f;
@@ -1648,7 +1651,7 @@ public class Player : Character
         {
             Goods owner = actController.currentAct.ownerPart as Goods;
             Goods m_g = null;
-            owner.manager = m_g;
+            m_g = owner.manager;
             Goods g;
             if (m_g) g = owner;
             else g = owner.manager;

@@ -75,6 +75,16 @@ public class BuffTests
             float happy = p.info.Happiness;
             p.buffController.onDayUpdate(1);
             Assert.Equal(happy + 2 * 200, p.info.Happiness);
+
+            // A decrease stopped at its floor records the change it made, so undoing it restores.
+            var af = TableDataManager<TBL_AttributeFunction>.instance.getTbls(0);
+            af[999] = new TBL_AttributeFunction { MainType1 = 1, SubType1 = 3, Value1_1 = -15, Value1_2 = 20 };
+            p.money = 30;
+            Player.AttributeData data = p.AttributeRevise(999);
+            af.Remove(999);
+            Assert.Equal(20f, p.money);
+            p.AttributeRevise(data);
+            Assert.Equal(30f, p.money);
         }
     }
 

@@ -13,6 +13,8 @@ public class NewGameTests
         }
         using (var g = new TestGame(keepSave: true, guide: false))
         {
+            // A page with no text is skipped; the pages after it still follow in turn.
+            MainGame.instance.startupAside.asideCurtainDataList.Insert(0, Prefabs.page());
             g.run("click uiNewGameBtn", "click uiNewGameYesBtn");
             Assert.True(g.logged("Create New GameData."));
             Player p = TestGame.player;
@@ -39,11 +41,12 @@ public class NewGameTests
             g.newGame();
             var gt = TestGame.world.gameTime;
             Player p = TestGame.player;
-            float hunger = p.info.Hunger;
+            float hunger = p.info.Hunger, amusement = p.info.Amusement;
             int minute = gt.hour * 60 + gt.minute;
             g.run("wait 10");
             Assert.Equal(minute + 10, gt.hour * 60 + gt.minute);
             Assert.Equal(hunger - 0.5f * 10, p.info.Hunger, 0);
+            Assert.Equal(amusement - 0.5f * 10, p.info.Amusement, 0);
             string screen = g.screen();
             Assert.Contains("[uiTime] 06:" + (gt.minute < 10 ? "0" : "") + gt.minute, screen);
             Assert.Contains("[uiAge] 3", screen);

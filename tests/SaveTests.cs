@@ -22,7 +22,7 @@ public class SaveTests
             p.immediatelyMoveTo(2110, 1, 1050);
             g.run("wait 0.1", "click 苹果 x4", "click uiBtnDeposit", "click 苹果", "click uiBtnDeposit", "click uiBtnClose", "type hour 19", "wait 0.5");
             g.run(twoStacks);
-            g.run("type buff 301");
+            g.run("type buff 301", "type buff 201 2");
             // 小明, put in the shop away from its gateway, is there still when the game goes on.
             Npc xiaoming = TestGame.world.characterManager.findNpc(2);
             xiaoming.leaveScene(TestGame.world.sceneManager.findScene(2001));
@@ -35,6 +35,8 @@ public class SaveTests
             g.run("click uiSaveBtn");
             Assert.Equal("GameStartupStage", MainGame.instance.currentStage.sName);
         }
+        // A buff since dropped from the table is skipped, and the rest of the save still loads.
+        File.WriteAllText("GameData/data.sav", File.ReadAllText("GameData/data.sav").Replace("<buff id=\"201\"", "<buff id=\"299\""));
         using (var g = new TestGame(keepSave: true, guide: false))
         {
             g.run("click uiOldGameBtn");
@@ -51,6 +53,7 @@ public class SaveTests
             Assert.Equal(1, p.flagData.eventCount[1]);
             Assert.Equal(3, p.buffController.getBuffCount(601));
             Assert.Equal(1, p.buffController.getBuffCount(501));
+            Assert.True(p.addBuff(201));
             // A loaded buff undoes what it applied.
             g.run("type buff -301");
             Assert.Equal(happiness - 500, p.info.Happiness);

@@ -88,7 +88,8 @@ public class StoreTests
             Assert.DoesNotContain("[Text] 买", g.screen());
             g.run("click 玩具车", "click uiBtnBuy");
             Assert.True(g.logged("= =!钱不够..."));
-            g.run("type money 100", "click 玩具车", "click uiBtnBuy", "click uiBtnBuy");
+            // Turning the pack's page keeps the shop's item picked.
+            g.run("type money 100", "click 玩具车", "click uiBtnTurnPageRight_Pack", "click uiBtnBuy", "click uiBtnBuy", "click uiBtnTurnPageLeft_Pack");
             Assert.Equal(70f, p.money);
             Assert.False(g.logged("Exception"));
             Assert.NotNull(p.findItem(2));
@@ -97,6 +98,11 @@ public class StoreTests
             g.run("click 玩具车", "click uiBtnSell");
             Assert.Equal(94f, p.money);
             Assert.Null(p.findItem(2));
+            Goods counter = TestGame.world.sceneManager.currentScene.findGoods(2100, 1);
+            for (int i = 0; i < 6; ++i)
+                counter.goodsPack.createItem(3);
+            g.run("type item 1", "wait 0.1", "click 苹果", "click uiBtnTurnPageRight_Storage", "click uiBtnSell");
+            Assert.Null(p.findItem(1));
             while (p.goodsPack.haveEmptySpace)
                 p.createItem(3);
             g.run("wait 0.1", "click 课本", "click uiBtnBuy");
@@ -128,7 +134,7 @@ public class StoreTests
             TestGame.world.onGameTimeUpdate(600);
             Assert.Equal(life - 300, apple.lifeTime, 1);
             Assert.Equal(bookLife, p.findItem(3).lifeTime);
-            g.run("wait 0.1", "click 苹果", "click uiBtnFetch");
+            g.run("wait 0.1", "click 苹果", "click uiBtnTurnPageRight_Pack", "click uiBtnFetch");
             Assert.NotNull(p.findItem(1));
             g.run("click uiBtnClose");
 

@@ -55,10 +55,9 @@ namespace MainGameParts
         {
             BoxCollider2D bc2d = this.GetComponent<BoxCollider2D>();
             this.posOffset.x = 0;
-            // Offset is half the collider height; width uses the Y scale too, so the X scale has
-            // no effect.
+            // Offset is half the collider height; width is the collider width at the X scale.
             this.posOffset.y = bc2d.size.y * this.transform.lossyScale.y * 0.5f;
-            this.width = bc2d.size.x * this.transform.lossyScale.y;
+            this.width = bc2d.size.x * this.transform.lossyScale.x;
         }
 
         // 关闭此门!
