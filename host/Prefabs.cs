@@ -1,4 +1,4 @@
-// The prefabs the game loads from Resources (gaps/PROJECT.md 6.4), built in code as Unity's asset
+// The prefabs the game loads from Resources, built in code as Unity's asset
 // files would hold them. Art is a blank Sprite.
 using System.Collections.Generic;
 using GameAvatar;
