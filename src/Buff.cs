@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
-using System.Reflection;
 
 /// <summary>
 /// One stack of a timed status effect on a player; applies its attribute changes on creation and
@@ -96,13 +95,13 @@ public class Buff
 
 	private void getAttributeDataText(ref string text,Player.AttributeData ad){
 		if(ad.index1 > 0){
-			text += ((FieldInfo)m_owner.info.getFiled(ad.index1)).Name + " "+ad.value1+"/ ";
+			text += m_owner.info.getFiled(ad.index1).Name + " "+ad.value1+"/ ";
 		}
 		if(ad.index2 > 0){
-			text += ((FieldInfo)m_owner.info.getFiled(ad.index2)).Name + " "+ad.value2 + "/ ";
+			text += m_owner.info.getFiled(ad.index2).Name + " "+ad.value2 + "/ ";
 		}
 		if(ad.index3 > 0){
-			text += ((FieldInfo)m_owner.info.getFiled(ad.index3)).Name + " "+ad.value3 + "/ ";
+			text += m_owner.info.getFiled(ad.index3).Name + " "+ad.value3 + "/ ";
 		}
 	}
 

@@ -612,7 +612,7 @@ public class GameSceneStage : StageManager.Stage
                         containTaskBuff = true;
                         // The label is looked up among active objects, so the panel is shown first.
                         gameUI.uiTaskBuffBtnGroup.gameObject.SetActive(true);
-                        Slider sl = Instantiate(uiObjTaskBuffSlider) as Slider;
+                        Slider sl = Instantiate(uiObjTaskBuffSlider);
                         sl.name = buff.data.Name;
                         sl.GetComponent<RectTransform>().SetParent(gameUI.uiTaskBuffBtnGrid.transform, false);
                         _updateTaskBuffSliderText(sl, buff);

@@ -289,7 +289,7 @@ public class GameSetting : MonoBehaviour
         // Rounds half up to the nearest whole number and writes it back to the slider; for example
         // 6.5 becomes 7 and 6.4 becomes 6.
         int val = (int)sl.value;
-        sl.value = (sl.value - val >= 0.5f ? val + 1 : (float)val);
+        sl.value = (sl.value - val >= 0.5f ? val + 1 : val);
         return sl.value;
     }
 

@@ -171,7 +171,7 @@ public class GameWorldManager:MonoBehaviour {
         public int day
         {
             // Day within the season, 0..ratio-1; with ratio 1 this is always 0.
-            get { return (int)(_secTimer / (float)(60 * 60 * 24)) % _ratio_dayToSeason; }
+            get { return (int)(_secTimer / (60 * 60 * 24)) % _ratio_dayToSeason; }
             set
             {
                 int offset = value - day;
@@ -182,7 +182,7 @@ public class GameWorldManager:MonoBehaviour {
 
         public int hour
         {
-            get { return (int)(_secTimer / (float)(60 * 60)) % 24; }
+            get { return (int)(_secTimer / (60 * 60)) % 24; }
             set
             {
                 int offset = value - hour;
@@ -192,7 +192,7 @@ public class GameWorldManager:MonoBehaviour {
         }
         public int minute
         {
-            get { return (int)(_secTimer / (float)60) % 60; }
+            get { return (int)(_secTimer / 60) % 60; }
             set
             {
                 int offset = value - minute;
@@ -492,7 +492,7 @@ public class GameWorldManager:MonoBehaviour {
 
             foreach (TBL_Item ti in items.Values)
             {
-                if (!Func.IsSomeValueInMask((int)ti.Flag, (int)ITEM_FLAG.DisableNpcStore) && ti.Name != string.Empty)
+                if (!Func.IsSomeValueInMask(ti.Flag, (int)ITEM_FLAG.DisableNpcStore) && ti.Name != string.Empty)
                     m_allItems.Add(ti);
             }
         }
@@ -551,7 +551,7 @@ public class GameWorldManager:MonoBehaviour {
 
         foreach(Buff buff in player.buffController.buffs)
         {
-            if (Func.IsSomeValueInMask((int)buff.data.Flag, (int)BUFF_FLAG.gameAside))
+            if (Func.IsSomeValueInMask(buff.data.Flag, (int)BUFF_FLAG.gameAside))
             {
                 if (!string.IsNullOrEmpty(buffValue)) buffValue += '\n';
                 buffValue += buff.data.Name;
@@ -752,7 +752,7 @@ public class GameWorldManager:MonoBehaviour {
     {
         float cost = getItemBuyCost(ig);
         // Sell price is 80% of the buy price, rounded to one decimal.
-        return (float)Math.Round((float)(cost * 0.8f),1);
+        return (float)Math.Round(cost * 0.8f,1);
     }
 
     public float getItemBuyCost(ItemGoods ig)
@@ -780,15 +780,15 @@ public class GameWorldManager:MonoBehaviour {
         // time 0.2 gives 5*0.5 + ... = 2.5+1 = 3.5.
         if (zDurability == 1f)
         {
-            currentCost = (float)Math.Round((float)(zTime * ig.itemData.Cost), 1) * ig.count;
+            currentCost = (float)Math.Round(zTime * ig.itemData.Cost, 1) * ig.count;
         }
         else if (zTime == 1f)
         {
-            currentCost = (float)Math.Round((float)(zDurability * ig.itemData.Cost), 1) * ig.count;
+            currentCost = (float)Math.Round(zDurability * ig.itemData.Cost, 1) * ig.count;
         }
         else
         {
-            currentCost = (float)Math.Round((float)(zDurability * 0.5f * ig.itemData.Cost + zTime * 0.5f * ig.itemData.Cost), 1) * ig.count;
+            currentCost = (float)Math.Round(zDurability * 0.5f * ig.itemData.Cost + zTime * 0.5f * ig.itemData.Cost, 1) * ig.count;
         }
 
         return currentCost;
@@ -798,7 +798,7 @@ public class GameWorldManager:MonoBehaviour {
     {
         string strRet = string.Empty;
         // Seconds are truncated to whole minutes; anything under one minute prints "<1分".
-        int totalMin = (int)((float)sec / 60f);
+        int totalMin = (int)(sec / 60f);
 
         int day = totalMin / (24 * 60);
         totalMin = (totalMin % (24 * 60));
@@ -909,7 +909,7 @@ public class GameWorldManager:MonoBehaviour {
     {        
         // Hours since from, as a fraction. The sine rises from 0 at 04:00 to maxLightValue at
         // 12:30 and falls back to 0 at 21:00.
-        float nowMin = (float)gameTime.hour - from + (float)gameTime.minute / 60;
+        float nowMin = gameTime.hour - from + (float)gameTime.minute / 60;
         float allMin = to - from;
 
         float v = nowMin / allMin;

@@ -153,7 +153,7 @@ public class MainGame : StageManager {
 		// 5.4 and x 5.4*1.778 ≈ 9.6.
 		m_mainCamera.orthographicSize = 5.4f*scale;
 		m_camSize.y = m_mainCamera.orthographicSize;
-		float d = (float)m_mainCamera.pixelWidth / (float)m_mainCamera.pixelHeight;
+		float d = (float)m_mainCamera.pixelWidth / m_mainCamera.pixelHeight;
 		m_camSize.x = m_camSize.y * d;
 		GameScene scene = m_worldManager.sceneManager.currentScene;
 		if (scene != null)
@@ -389,7 +389,7 @@ public class MainGame : StageManager {
 		if (aside == null)
 			return;
 		
-		GameAside tempAside = GameObject.Instantiate<GameAside>(aside) as GameAside;
+		GameAside tempAside = GameObject.Instantiate<GameAside>(aside);
 		tempAside.start ();
 	}
 

@@ -956,7 +956,7 @@ public class Player : Character
         // The change is (current * PercentRevise% + ValueRevise) * offsetRate * energy% * count.
         // For example, value 200, PercentRevise 10, ValueRevise 5, offsetRate 1, energy 100 and
         // count 2 give (20 + 5) * 2 = 50.
-        float ModifyValue = ((value * ((float)PercentRevise / 100.0f)) + ValueRevise) * offsetRate * ((float)energyOffset / 100.0f) * (count);
+        float ModifyValue = ((value * (PercentRevise / 100.0f)) + ValueRevise) * offsetRate * (energyOffset / 100.0f) * count;
         float afterModifyValue = value + ModifyValue;
         // ReviseMin only limits decreases and ReviseMax only limits increases. A value already
         // past the bound is left unchanged, with a change of 0.

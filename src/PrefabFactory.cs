@@ -67,7 +67,7 @@ public class PrefabFactory
     {
         if(m_gameObjList.ContainsKey( prefabName) == false)
             m_gameObjList[prefabName] = _loadAsset(m_exUIPath, prefabName) as GameObject;
-        return GameObject.Instantiate( m_gameObjList[prefabName]) as GameObject;
+        return GameObject.Instantiate( m_gameObjList[prefabName]);
     }
 
     public Part createPart(int partId)
@@ -91,7 +91,7 @@ public class PrefabFactory
         if (m_gameObjList.ContainsKey(pathAndName[1]) == false)
             m_gameObjList[pathAndName[1]] = _loadAsset(pathAndName[0], pathAndName[1]) as GameObject;
         var part = m_gameObjList[pathAndName[1]].GetComponent<Part>();
-        name = part.name.Clone() as string;
+        name = part.name;
         tempDataType = part.tempDataType;
     }
 
