@@ -330,8 +330,7 @@ public static class Func
             return CrossType.NO_CROSS;
         }
 
-        Vector2 result;
-        result = new Vector2();
+        Vector2 result = new Vector2();
         result.x = (vec1.x * vec2.x * tmp.y + (vec1.y) * vec2.x * a.x - vec2.y * vec1.x * c.x) / ret;
         result.y = -((vec1.y * vec2.y * tmp.x + (vec1.x) * vec2.y * a.y - vec2.x * vec1.y * c.y)) / ret;
 
@@ -558,8 +557,7 @@ public static class Func
 
     public static int RandomNumberRange(int min, int max)
     {//max值会输出
-        int Value = UnityEngine.Random.Range(min, max + 1);
-        return Value;
+        return UnityEngine.Random.Range(min, max + 1);
     }
 
     public static int RandomNumberExclusiveZero(int RangeNum)

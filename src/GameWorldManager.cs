@@ -357,8 +357,7 @@ public class GameWorldManager:MonoBehaviour {
 
         public void reset(double secTimer = 0)
         {
-            _secTimer = 0f;
-            _secTimer += secTimer; 
+            _secTimer = secTimer;
         }
 
         public void setDayToSeasonRatio(int r)

@@ -14,7 +14,6 @@ public class Gateway : Goods
 
 	void Start() 
 	{
-		var spRender = GetComponent<SpriteRenderer>();
 		// Keeps one UserPlace bound to this gate.
 		if (userPlaceList.Count == 0)
 		{

@@ -238,8 +238,7 @@ public class MainGame : StageManager {
 
 		//计算摄像机大小
 		m_mainCamera = Camera.main;
-		Vector3 h;
-		h = new Vector3();
+		Vector3 h = new Vector3();
 		h.x = m_mainCamera.pixelWidth;h.y = m_mainCamera.pixelHeight;
 		// The top-right screen corner in world units. This equals the half-extents only while the
 		// camera sits at the origin; setMainCameraScale later recomputes it from the aspect ratio.

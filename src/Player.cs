@@ -158,7 +158,6 @@ public class Player : Character
         m_ontimeUpdater.init();
 
         base.init();
-        BoxCollider2D b = GetComponent<BoxCollider2D>();
     }
     #region inherit function
 
@@ -593,9 +592,6 @@ public class Player : Character
 
             if (act.data.Level > 0)
             {
-                Vector3 position = t.rectTransform.localPosition;
-                t.rectTransform.localPosition = position;
-
                 // One star image is added per action level.
                 for (int j = 0; j < act.data.Level; j++)
                 {
@@ -1042,11 +1038,9 @@ public class Player : Character
                 multiply = multiply * offsetRate;
             }
 
-            List<int> turnedIntList = new List<int>();
             // Only Value_1 and Value_2 are buff ids here. Value_3..6 are the multiplier and
             // scaling inputs.
-            turnedIntList = new List<int> { (int)Value_1, (int)Value_2 };
-            List<int> BuffList = turnedIntList;
+            List<int> BuffList = new List<int> { (int)Value_1, (int)Value_2 };
             if (ModifyType == (int)CharacterData.AttributeFunctionModifyType.AddAllBuffToPlayerList)
             {
                 for (int i = 0; i < BuffList.Count; i++)
@@ -1063,16 +1057,12 @@ public class Player : Character
         }
         else if (ModifyType == (int)CharacterData.AttributeFunctionModifyType.AddRandomBuffToAllRelationship)
         {
-            List<int> turnedInt = new List<int>();
-            turnedInt = new List<int> { (int)Value_1, (int)Value_2, (int)Value_3, (int)Value_4, (int)Value_5, (int)Value_6 };
-            List<int> BuffList = turnedInt;
+            List<int> BuffList = new List<int> { (int)Value_1, (int)Value_2, (int)Value_3, (int)Value_4, (int)Value_5, (int)Value_6 };
             addBuff(BuffList[UnityEngine.Random.Range(0, BuffList.Count)], 1);
         }
         else if (ModifyType == (int)CharacterData.AttributeFunctionModifyType.AddAllBuffToAllRelationship)
         {
-            List<int> turnedInt = new List<int>();
-            turnedInt = new List<int> { (int)Value_1, (int)Value_2, (int)Value_3, (int)Value_4, (int)Value_5, (int)Value_6 };
-            List<int> BuffList = turnedInt;
+            List<int> BuffList = new List<int> { (int)Value_1, (int)Value_2, (int)Value_3, (int)Value_4, (int)Value_5, (int)Value_6 };
             // Zero entries are dropped so that unused slots add no buff.
             BuffList = Func.RemoveAllZeroFormIntList(BuffList);
             for (int i = 0; i < BuffList.Count; i++)
@@ -1134,10 +1124,7 @@ public class Player : Character
     }
     private void _RevisePlayerSceneRight(int ModifyType, int SceneID1, int SceneID2, int SceneID3, int SceneID4, int SceneID5, int SceneID6)
     {
-        List<int> SceneIdList;
-        List<int> turnedInt = new List<int>();
-        turnedInt = new List<int> { SceneID1, SceneID2, SceneID3, SceneID4, SceneID5, SceneID6 };
-        SceneIdList = turnedInt;
+        List<int> SceneIdList = new List<int> { SceneID1, SceneID2, SceneID3, SceneID4, SceneID5, SceneID6 };
         // Zeros are dropped so that empty slots never add or remove a scene id. Adding skips ids
         // that are already present.
         SceneIdList = Func.RemoveAllZeroFormIntList(SceneIdList);
@@ -1303,13 +1290,8 @@ public class Player : Character
     }
     private void _RevisePlayerItem(int ModifyType, int ItemId1, int ItemId2, int ItemId3, int ItemDurability1, int ItemDurability2, int ItemDurability3)
     {
-        List<int> ItemList;
-        List<int> DurabilityList;
-        List<int> turnedInt = new List<int>();
-        turnedInt = new List<int> { ItemId1, ItemId2, ItemId3 };
-        ItemList = turnedInt;
-        turnedInt = new List<int> { ItemDurability1, ItemDurability2, ItemDurability3 };
-        DurabilityList = turnedInt;
+        List<int> ItemList = new List<int> { ItemId1, ItemId2, ItemId3 };
+        List<int> DurabilityList = new List<int> { ItemDurability1, ItemDurability2, ItemDurability3 };
         for (int i = ItemList.Count - 1; i >= 0; i--)
             if (ItemList[i] == 0 && ModifyType != (int)CharacterData.AttributeFunctionModifyType.DestroyItemFromPack)
                 DurabilityList.RemoveAt(i);
@@ -1403,12 +1385,8 @@ public class Player : Character
     }
     private void _ConditionToAttributeFunciton(int ConID1, int Effect1, int ConID2, int Effect2, int ConID3, int Effect3)
     {
-        List<int> turnedIntList;
-        List<int> ConIDList;
-        turnedIntList = new List<int>() { ConID1, ConID2, ConID3 };
-        ConIDList = turnedIntList;
-        turnedIntList = new List<int>() { Effect1, Effect2, Effect3 };
-        List<int> EffectList = turnedIntList;
+        List<int> ConIDList = new List<int>() { ConID1, ConID2, ConID3 };
+        List<int> EffectList = new List<int>() { Effect1, Effect2, Effect3 };
         for (int i = 0; i < ConIDList.Count; i++)
         {
             // Each condition that passes triggers its paired attribute function once. A condition
@@ -1612,10 +1590,7 @@ public class Player : Character
                 return true;
         }
         int currentScene = sm.currentScene.sceneID;
-        List<int> ScenesList;
-        List<int> turnedInt = new List<int>();
-        turnedInt = new List<int> { SceneId1, SceneId2, SceneId3, SceneId4, SceneId5 };
-        ScenesList = turnedInt;
+        List<int> ScenesList = new List<int> { SceneId1, SceneId2, SceneId3, SceneId4, SceneId5 };
         ScenesList = Func.RemoveAllZeroFormIntList(ScenesList);
         for (int i = 0; i < ScenesList.Count; i++)
         {
@@ -1628,10 +1603,7 @@ public class Player : Character
     {
         if (actController.currentAct == null)
             return false;
-        List<int> IntList;
-        List<int> turnedInt = new List<int>();
-        turnedInt = new List<int> { ListId1, ListId2, ListId3, ListId4,ListId5 };
-        IntList = turnedInt;
+        List<int> IntList = new List<int> { ListId1, ListId2, ListId3, ListId4,ListId5 };
         IntList = Func.RemoveAllZeroFormIntList(IntList);
 
         if (SubType == (int)CharacterData.ActionInfoType.ActionLevel)
@@ -1650,8 +1622,7 @@ public class Player : Character
         else if (SubType == (int)CharacterData.ActionInfoType.GoodsId || SubType == (int)CharacterData.ActionInfoType.GoodsClass)
         {
             Goods owner = actController.currentAct.ownerPart as Goods;
-            Goods m_g = null;
-            m_g = owner.manager;
+            Goods m_g = owner.manager;
             Goods g;
             if (m_g) g = owner;
             else g = owner.manager;
@@ -1712,10 +1683,7 @@ public class Player : Character
 
     private bool _CheckOnBodyItem(int SubType, int ItemId1, int ItemId2, int ItemId3, int ItemId4, int ItemId5)
     {
-        List<int> IntList;
-        List<int> turnedInt = new List<int>();
-        turnedInt = new List<int> { ItemId1, ItemId2, ItemId3, ItemId4, ItemId5 };
-        IntList = turnedInt;
+        List<int> IntList = new List<int> { ItemId1, ItemId2, ItemId3, ItemId4, ItemId5 };
         IntList = Func.RemoveAllZeroFormIntList(IntList);
         if (SubType == (int)CharacterData.OnBodyItemType.ById)
         {
@@ -1737,8 +1705,7 @@ public class Player : Character
         }
         else if (SubType == (int)CharacterData.OnBodyItemType.ByIdDurability)
         {
-            turnedInt = new List<int> { ItemId1, ItemId2, ItemId3 };
-            List<int> IdList = turnedInt;
+            List<int> IdList = new List<int> { ItemId1, ItemId2, ItemId3 };
             IdList = Func.RemoveAllZeroFormIntList(IdList);
             for (int i = 0; i < IdList.Count; i++)
             {
@@ -1754,8 +1721,7 @@ public class Player : Character
         }
         else if (SubType == (int)CharacterData.OnBodyItemType.ByClassDurability)
         {
-            turnedInt = new List<int> { ItemId1, ItemId2, ItemId3 };
-            List<int> IdList = turnedInt;
+            List<int> IdList = new List<int> { ItemId1, ItemId2, ItemId3 };
             IdList = Func.RemoveAllZeroFormIntList(IdList);
             for (int i = 0; i < IdList.Count; i++)
             {

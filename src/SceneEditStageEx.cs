@@ -60,11 +60,7 @@ public class SceneEditStageEx : StageManager.Stage
             part.releaseTouchEventUp(_onPartTouchUp);
             part.releaseTouchEventDrag(_onPartTouchDrag);
         }
-        // These values are computed but never applied to the camera.
-        var size = Camera.main.pixelRect;
-        Vector2 dSize = size.size;
-        dSize.Set(m_sceneEditor.camSize.x, m_sceneEditor.camSize.y);
-        m_sceneEditor.pathsViewer.gameObject.SetActive(false); ;
+        m_sceneEditor.pathsViewer.gameObject.SetActive(false);
     }
 
     protected override void _onUpdate(float deltaTime)
@@ -90,13 +86,11 @@ public class SceneEditStageEx : StageManager.Stage
     {
         if (m_sceneEditor.pathsViewer.isActiveAndEnabled)
         {
-            var txt = btn.GetComponentInChildren<Text>();
             btn.image.color = Color.red;
             m_sceneEditor.pathsViewer.gameObject.SetActive(false);
         }
         else
         {
-            var txt = btn.GetComponentInChildren<Text>();
             btn.image.color = Color.white;
             m_sceneEditor.pathsViewer.gameObject.SetActive(true);
         }
