@@ -184,10 +184,10 @@ public class Buff
 		}
 		// The flags are counters shared across buffs; the player is blocked while any counter is
 		// above zero.
-		if(Func.IsSomeValueInMask(m_data.State,1)){
+		if(Func.IsSomeValueInMask(m_data.State,(int)Player.SpState.NoScene)){
 			m_owner.flagData.canNotChangeScene ++;
 		}
-		if(Func.IsSomeValueInMask(m_data.State,2)){
+		if(Func.IsSomeValueInMask(m_data.State,(int)Player.SpState.NoAct)){
 			m_owner.flagData.canNotDoAct ++;
 			// Only the first blocking buff interrupts the player's current action; later ones just
 			// add to the count.
@@ -211,10 +211,10 @@ public class Buff
 			getAttributeDataText(ref buffer,ad);
 		}
 		m_buffer.Clear();
-		if(Func.IsSomeValueInMask(m_data.State,1)){
+		if(Func.IsSomeValueInMask(m_data.State,(int)Player.SpState.NoScene)){
 			m_owner.flagData.canNotChangeScene --;
 		}
-		if(Func.IsSomeValueInMask(m_data.State,2)){
+		if(Func.IsSomeValueInMask(m_data.State,(int)Player.SpState.NoAct)){
 			m_owner.flagData.canNotDoAct --;
 		}
 	}

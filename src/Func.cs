@@ -226,7 +226,7 @@ public static class Func
     /// <summary>
     /// The tolerance argument is not read; TOLERANCE_ZERO is always used.
     /// </summary>
-    public static bool equal_Vector2(Vector2 left, Vector2 right, float tolerance = 0.001f)
+    public static bool equal_Vector2(Vector2 left, Vector2 right, float tolerance = TOLERANCE_ZERO)
     {
         if ((left.x > right.x + Func.TOLERANCE_ZERO) ||
            (left.x < right.x - Func.TOLERANCE_ZERO) ||

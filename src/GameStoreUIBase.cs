@@ -100,9 +100,7 @@ public class GameStoreUIBase : MonoBehaviour
         for (int i = 0; i < pageCount; ++i)
         {
             List<T> items = new List<T>();
-            // The literal 8 must match onePageItemSpaceNum, or full pages would read past the
-            // wrong items.
-            for (int j = 0; j < 8; ++j)
+            for (int j = 0; j < onePageItemSpaceNum; ++j)
             {
                 items.Add(source[count++]);
             }
@@ -122,8 +120,8 @@ public class GameStoreUIBase : MonoBehaviour
 
     /// <summary>
     /// Builds the extra action line with stars for its level, and, when the action's condition is a
-    /// buff requirement (MainCon1 3), a requirement line that is green if the player meets it and
-    /// red if not.
+    /// buff requirement (MainCon1 BuffLevel), a requirement line that is green if the player meets it
+    /// and red if not.
     /// </summary>
     protected List<UITextData> getItemActDesc(TBL_Item item)
     {
@@ -159,7 +157,7 @@ public class GameStoreUIBase : MonoBehaviour
                     {
                         var con = conDic[act.ConId];
                         //check condition data
-                        if (con.MainCon1 == 3)
+                        if (con.MainCon1 == (int)CharacterData.MainConditionType.BuffLevel)
                         {
                             //check buff skill
                             var buffDic = TableDataManager<TBL_Buff>.instance.getTbls(ConstData_Table.LanguageId.Chinese);

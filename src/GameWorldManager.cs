@@ -695,13 +695,13 @@ public class GameWorldManager:MonoBehaviour {
         m_player.info.Wisdom = UnityEngine.Random.Range(0, 2600f * (1 - zRandRate) * zF);
         m_player.info.Charisma = UnityEngine.Random.Range(5000, 11000);
 
-        m_player.info.Survival = 10000;
+        m_player.info.Survival = Player.MaxSurvival;
         m_player.info.Hunger = 500;
         m_player.info.Sleep = 1000;
         m_player.info.Clean = 1000;
         m_player.info.EnvironmentNeed =1000;
 
-        m_player.info.Happiness = 10000;
+        m_player.info.Happiness = Player.MaxHappiness;
         m_player.info.Amusement = 1000;
         m_player.info.Feeling = 500;
         m_player.info.Sexuality = 1000;
