@@ -95,13 +95,13 @@ public class Buff
 
 	private void getAttributeDataText(ref string text,Player.AttributeData ad){
 		if(ad.index1 > 0){
-			text += m_owner.info.getFiled(ad.index1).Name + " "+ad.value1+"/ ";
+			text += m_owner.info.getField(ad.index1).Name + " "+ad.value1+"/ ";
 		}
 		if(ad.index2 > 0){
-			text += m_owner.info.getFiled(ad.index2).Name + " "+ad.value2 + "/ ";
+			text += m_owner.info.getField(ad.index2).Name + " "+ad.value2 + "/ ";
 		}
 		if(ad.index3 > 0){
-			text += m_owner.info.getFiled(ad.index3).Name + " "+ad.value3 + "/ ";
+			text += m_owner.info.getField(ad.index3).Name + " "+ad.value3 + "/ ";
 		}
 	}
 

@@ -12,7 +12,7 @@ public class BuffController{
 		m_character = character;
 	}
 
-	public Dictionary<int,List<Buff>> buffClassDist{
+	public Dictionary<int,List<Buff>> buffClassDict{
 		get{
 			return m_buffClass;
 		}

@@ -177,7 +177,7 @@ public class CharacterAnimator : MonoBehaviour {
 		// On a failed face load the preview fields revert, so the same missing face is not retried
 		// each frame.
 		if( m_faceId != faceId || faceAgeType != m_faceAgeType ){
-			if( !_chageFace( faceId , faceAgeType ) ){
+			if( !_changeFace( faceId , faceAgeType ) ){
 				faceId = m_faceId;
 				faceAgeType = m_faceAgeType;
 			}
@@ -220,7 +220,7 @@ public class CharacterAnimator : MonoBehaviour {
 		m_currentAnim.start();
 	}
 
-	private bool _chageFace( int id , int ageType ){
+	private bool _changeFace( int id , int ageType ){
 		// Id and age type are joined as text, e.g. id 3 and age 1 give "face_31", then "0" or "1"
 		// selects front or back.
 		string path = DataPathManager.resPrefabSprites + m_exFacePath + "face_" + id + ageType;	//“01”表示  0 : 成人;   1 : 12岁;   

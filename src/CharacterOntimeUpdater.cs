@@ -208,7 +208,7 @@ public class CharacterOntimeUpdater {
 				// Each filter runs only on a non-empty list; idTemp stays 0 if no event is left,
 				// and nothing is sent.
 				if( idList.Count > 0 )
-					idList = Func.RemoveAllZeroFormIntList( idList );
+					idList = Func.RemoveAllZeroFromIntList( idList );
 				if( idList.Count > 0 )
 					idList = gameManager.FilterCondition( idList , m_character );		//筛选角色是否满足事件表里的条件
 				if( idList.Count > 0 )
@@ -216,7 +216,7 @@ public class CharacterOntimeUpdater {
 				if( idList.Count > 0 )
 					idList = gameManager.FilterPriority( idList );					//筛选优先级
 				if( idList.Count > 0 )
-					idTemp = gameManager.FliterProportion( idList );				//在剩余的几个事件中，按照事件表中的权重筛选
+					idTemp = gameManager.FilterProportion( idList );				//在剩余的几个事件中，按照事件表中的权重筛选
 				if( idTemp != 0 ){
 					GameWorldManager.instance.eventManager.pushEvent( idTemp , m_character , false );		//发布事件
 				}
@@ -234,28 +234,28 @@ public class CharacterOntimeUpdater {
 		}
 		// Rates are per minute of game time, so they are divided by 60 and scaled by the frame's
 		// game delta.
-		m_character.info.Hunger = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Hunger , map[index].Hunger/60.0f * gameDeltaTime );
-		m_character.info.Sleep = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Sleep , map[index].Sleep/60.0f * gameDeltaTime);
-		m_character.info.Clean = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Clean , map[index].Clean/60.0f * gameDeltaTime);
-		m_character.info.Amusement = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Amusement , map[index].Amusement/60.0f * gameDeltaTime );
+		m_character.info.Hunger = Func.ControlValueEqualOrGreaterThanZero(m_character.info.Hunger , map[index].Hunger/60.0f * gameDeltaTime );
+		m_character.info.Sleep = Func.ControlValueEqualOrGreaterThanZero(m_character.info.Sleep , map[index].Sleep/60.0f * gameDeltaTime);
+		m_character.info.Clean = Func.ControlValueEqualOrGreaterThanZero(m_character.info.Clean , map[index].Clean/60.0f * gameDeltaTime);
+		m_character.info.Amusement = Func.ControlValueEqualOrGreaterThanZero(m_character.info.Amusement , map[index].Amusement/60.0f * gameDeltaTime );
 		
 		// Feeling drifts toward 500 from either side.
 		if(m_character.info.Feeling<=500)
 		{
-			m_character.info.Feeling = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Feeling , -(map[index].Feeling / 60.0f * gameDeltaTime));
+			m_character.info.Feeling = Func.ControlValueEqualOrGreaterThanZero(m_character.info.Feeling , -(map[index].Feeling / 60.0f * gameDeltaTime));
 		}
 		else if(m_character.info.Feeling>500)
 		{
-			m_character.info.Feeling = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Feeling , (map[index].Feeling) / 60.0f * gameDeltaTime);
+			m_character.info.Feeling = Func.ControlValueEqualOrGreaterThanZero(m_character.info.Feeling , (map[index].Feeling) / 60.0f * gameDeltaTime);
 		}
-		m_character.info.Sexuality = Func.ContorlValueEqualOrGreaterThanZero(m_character.info.Sexuality , map[index].BodyNeed / 60.0f * gameDeltaTime );
+		m_character.info.Sexuality = Func.ControlValueEqualOrGreaterThanZero(m_character.info.Sexuality , map[index].BodyNeed / 60.0f * gameDeltaTime );
 		
 		// A zero rate for the age holds that need at a fixed value instead of letting it drift.
 		if(map[index].Amusement==0) m_character.info.Amusement = 1000.0f;
 		if(map[index].Feeling==0) m_character.info.Feeling = 500.0f;
 		if(map[index].BodyNeed==0) m_character.info.Sexuality = 1000.0f;
 		// Clamps all values to their maximums after the updates.
-		m_character.ContorlPlayerMaxValue();
+		m_character.ControlPlayerMaxValue();
 	}
 
 }

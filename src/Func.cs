@@ -367,7 +367,7 @@ public static class Func
     }
 
     //比Used的是大于等于数字0
-    public static float ContorlValueEqualOrGreaterThanZero(float nowValue, float changeValue)
+    public static float ControlValueEqualOrGreaterThanZero(float nowValue, float changeValue)
     {
         float temp = nowValue - changeValue;
         if (temp <= 0) { return 0; }
@@ -376,7 +376,7 @@ public static class Func
     }
 
     //数字控制在Zero到Max之间
-    public static float ContorlValueBetweenZeroToMax(float NowValue, float MaxValue)
+    public static float ControlValueBetweenZeroToMax(float NowValue, float MaxValue)
     {
         if (NowValue <= 0) { return 0; }
         else if (NowValue >= MaxValue) { return MaxValue; }
@@ -443,8 +443,8 @@ public static class Func
     }
 
     //进行扇形内位置分配,利用弧长计算，使得目标点被均匀分配在一个扇形内
-    //angel 扇形角度, spacing 每个位置间距, minRadius最小填充半径, extendLength 多行间距
-    public static Vector2[] posAllotWithSector(int allotNum, float angel, float spacing, float minRadius, float extendLength, out float maxRadius)
+    //angle 扇形角度, spacing 每个位置间距, minRadius最小填充半径, extendLength 多行间距
+    public static Vector2[] posAllotWithSector(int allotNum, float angle, float spacing, float minRadius, float extendLength, out float maxRadius)
     {
         Vector2[] posXY = new Vector2[allotNum];
         int timer = allotNum;
@@ -458,9 +458,9 @@ public static class Func
             Vector2 vector = Vector2.up * minRadius;
             // Rows hold as many slots as fit along the arc at that radius; too small a first
             // radius gives 0 and the division below yields infinity.
-            int numCount = (int)(Func.arcLength(angel, minRadius) / spacing);
+            int numCount = (int)(Func.arcLength(angle, minRadius) / spacing);
             // 扇形角度 / 个数 = 平均夹角
-            float radianAvg = angel / numCount;
+            float radianAvg = angle / numCount;
 
             // 在eInLineMax数量上  N 乘 average度数进行 向量的旋转就可以得到 本行所有柱子的坐标 N为索引
             int inLine_Max = timer > numCount ? numCount : timer;
@@ -592,7 +592,7 @@ public static class Func
         return mask == (value & mask);
     }
 
-    public static List<int> RemoveAllZeroFormIntList(List<int> BaseList)
+    public static List<int> RemoveAllZeroFromIntList(List<int> BaseList)
     {
         List<int> NewList = new List<int>();
 

@@ -55,7 +55,7 @@ public class GameEventManager
         if (m_eventPool.Count > 0)
         {
             var eventId = FilterPriority(m_eventPool);
-            var id = FliterProportion(eventId);
+            var id = FilterProportion(eventId);
             _triggerEvent(TableDataManager<TBL_Event>.instance.getTbls(0)[id], GameWorldManager.instance.player, m_eventCDPool[id]);
             m_eventPool.Clear();
             m_eventCDPool.Clear();
@@ -228,7 +228,7 @@ public class GameEventManager
             EventList[EventListDataMainId].EventId13,
             EventList[EventListDataMainId].EventId14,
         };
-		EventIdList_Temp = Func.RemoveAllZeroFormIntList(EventIdList_Temp);
+		EventIdList_Temp = Func.RemoveAllZeroFromIntList(EventIdList_Temp);
 		for(int i = 0; i < EventIdList_Temp.Count; i++)
 		{
 			BaseEventList.Add(EventIdList_Temp[i]);
@@ -336,7 +336,7 @@ public class GameEventManager
 	/// first id and 3 picks the second. A total of 0 gives seed 0, and the walk stops at the first
 	/// id whose proportion is above 0; with all zeros j ends past the list and indexing throws.
 	/// </summary>
-	public int FliterProportion(List<int> EventId)
+	public int FilterProportion(List<int> EventId)
 	{
 		int TotalProportion = 0;
 		Dictionary<int, TBL_Event> EventList = TableDataManager<TBL_Event>.instance.getTbls(0);
@@ -381,17 +381,17 @@ public class GameEventManager
         if (ed.EndName1 != string.Empty)
         {
             showFirstEnd = true;
-            multiFirstEnd = _CheckPlayerEventCondition(target, Func.RemoveAllZeroFormIntList(new List<int> { ed.EndCon1_1, ed.EndCon1_2, ed.EndCon1_3 }), out firstText);
+            multiFirstEnd = _CheckPlayerEventCondition(target, Func.RemoveAllZeroFromIntList(new List<int> { ed.EndCon1_1, ed.EndCon1_2, ed.EndCon1_3 }), out firstText);
         }
         if (ed.EndName2 != string.Empty)
         {
             showSecondEnd = true;
-            multiSecondEnd = _CheckPlayerEventCondition(target, Func.RemoveAllZeroFormIntList(new List<int> { ed.EndCon2_1, ed.EndCon2_2, ed.EndCon2_3 }), out secondText);
+            multiSecondEnd = _CheckPlayerEventCondition(target, Func.RemoveAllZeroFromIntList(new List<int> { ed.EndCon2_1, ed.EndCon2_2, ed.EndCon2_3 }), out secondText);
         }
         if (ed.EndName3 != string.Empty)
         {
             showThirdEnd = true;
-            multiThirdEnd = _CheckPlayerEventCondition(target, Func.RemoveAllZeroFormIntList(new List<int> { ed.EndCon3_1, ed.EndCon3_2, ed.EndCon3_3 }), out thirdText);
+            multiThirdEnd = _CheckPlayerEventCondition(target, Func.RemoveAllZeroFromIntList(new List<int> { ed.EndCon3_1, ed.EndCon3_2, ed.EndCon3_3 }), out thirdText);
         }
 
         switch (ed.ShowType)
@@ -401,17 +401,17 @@ public class GameEventManager
                 if (showFirstEnd)
                 {
                     m_currentEvent.addResult(multiFirstEnd, ed.EndName1, ed.EndText1, firstText, ed.EndReAction1,
-                        Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
+                        Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
                 }
                 if (showSecondEnd)
                 {
                     m_currentEvent.addResult(multiSecondEnd, ed.EndName2, ed.EndText2, secondText, ed.EndReAction2
-                        , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
+                        , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
                 }
                 if (showThirdEnd)
                 {
                     m_currentEvent.addResult(multiThirdEnd, ed.EndName3, ed.EndText3, thirdText, ed.EndReAction3
-                        , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
+                        , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
                 }
                 break;
             // ShowType 1 picks at random among the named endings whose conditions are met. With
@@ -434,15 +434,15 @@ public class GameEventManager
                 {
                     case 1:
                         m_currentEvent.addResult(true, ed.EndName1, ed.EndText1, "随机结果", ed.EndReAction1
-                            , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
+                            , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
                         break;
                     case 2:
                         m_currentEvent.addResult(true, ed.EndName2, ed.EndText2, "随机结果", ed.EndReAction2
-                            , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
+                            , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
                         break;
                     case 3:
                         m_currentEvent.addResult(true, ed.EndName3, ed.EndText3, "随机结果", ed.EndReAction3
-                            , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
+                            , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
                         break;
                 }
                 break;
@@ -452,17 +452,17 @@ public class GameEventManager
                 if (multiFirstEnd)
                 {
                     m_currentEvent.addResult(true, ed.EndName1, ed.EndText1, firstText, ed.EndReAction1
-                        , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
+                        , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
                 }
                 else if (multiSecondEnd)
                 {
                     m_currentEvent.addResult(true, ed.EndName2, ed.EndText2, secondText, ed.EndReAction2,
-                        Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
+                        Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
                 }
                 else
                 {
                     m_currentEvent.addResult(true, ed.EndName3, ed.EndText3, "无条件", ed.EndReAction3
-                        , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
+                        , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
                 }
                 break;
             // ShowType 3 lists endings 1 and 2, and adds ending 3 as an unconditional fallback
@@ -471,17 +471,17 @@ public class GameEventManager
                 if (showFirstEnd)
                 {
                     m_currentEvent.addResult(multiFirstEnd, ed.EndName1, ed.EndText1, firstText, ed.EndReAction1
-                        , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
+                        , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect1_1, ed.EndEffect1_2, ed.EndEffect1_3 }));
                 }
                 if (showSecondEnd)
                 {
                     m_currentEvent.addResult(multiSecondEnd, ed.EndName2, ed.EndText2, secondText, ed.EndReAction2
-                        , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
+                        , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect2_1, ed.EndEffect2_2, ed.EndEffect2_3 }));
                 }
                 if (!multiFirstEnd && !multiSecondEnd)
                 {
                     m_currentEvent.addResult(true, ed.EndName3, ed.EndText3, "无条件", ed.EndReAction3
-                        , Func.RemoveAllZeroFormIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
+                        , Func.RemoveAllZeroFromIntList(new List<int> { ed.EndEffect3_1, ed.EndEffect3_2, ed.EndEffect3_3 }));
                 }
                 break;
         }

@@ -586,7 +586,7 @@ public class GameSceneStage : StageManager.Stage
 
         bool containTaskBuff = false;
 
-        foreach (List<Buff> bl in m_player.buffController.buffClassDist.Values)
+        foreach (List<Buff> bl in m_player.buffController.buffClassDict.Values)
         {
             foreach (Buff buff in bl)
             {

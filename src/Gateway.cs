@@ -29,12 +29,12 @@ public class Gateway : Goods
 	public override Vector3 bookPlace(Character user, bool special = false)
 	{
 		user.actController.stopAction(ActionController.InterruptType.ActEnd, true);
-		if (!m_wiatPlace.bookList.Contains(user))
+		if (!m_waitPlace.bookList.Contains(user))
 		{
-			m_wiatPlace.bookList.Add(user);
+			m_waitPlace.bookList.Add(user);
 		}
 
-		user.targetPlace = m_wiatPlace;
+		user.targetPlace = m_waitPlace;
 
 		return this.transform.position;
 	}

@@ -50,7 +50,7 @@ public class Goods : Part
     public float durability = 100f;
 
     public Dictionary<int, Action> actionDict = new Dictionary<int, Action>();
-    protected UserPlace m_wiatPlace = new UserPlace();
+    protected UserPlace m_waitPlace = new UserPlace();
     private List<int> m_tempConditionList = new List<int>();
     private GameStoreUIBase m_storeUI;
     private float m_initDurability;
@@ -150,9 +150,9 @@ public class Goods : Part
     /// </summary>
     public virtual Vector3 bookPlace(Character user, bool special = false)
     {
-        if (!m_wiatPlace.bookList.Contains(user))
-            m_wiatPlace.bookList.Add(user);
-        user.targetPlace = m_wiatPlace;
+        if (!m_waitPlace.bookList.Contains(user))
+            m_waitPlace.bookList.Add(user);
+        user.targetPlace = m_waitPlace;
         return transform.position;
     }
 

@@ -907,7 +907,7 @@ public class Player : Character
                 _ReviseItemDurability(SubType, (int)Value1,(int)Value2,(int)Value3, (int)Value4, Value5, Value6, Flag);
                 break;
             case (int)CharacterData.AttributeFunctionFlag.ConditionToAttributeFunction:
-                _ConditionToAttributeFunciton((int)Value1, (int)Value2, (int)Value3, (int)Value4, (int)Value5, (int)Value6);
+                _ConditionToAttributeFunction((int)Value1, (int)Value2, (int)Value3, (int)Value4, (int)Value5, (int)Value6);
                 break;
             default:
                 break;
@@ -991,19 +991,19 @@ public class Player : Character
         // silent.
         if (ModifyValue != 0f)
         {
-            if (info.getFiled(ModifyType) == info.getFiled("Constitution"))
+            if (info.getField(ModifyType) == info.getField("Constitution"))
             {
                 _showUpUI(uiConUp, ref m_upUIConTimer);
                 if (_onConstitutionChangedEvent != null)
                     _onConstitutionChangedEvent();
             }
-            if (info.getFiled(ModifyType) == info.getFiled("Wisdom") && _onWisdomChangedEvent != null)
+            if (info.getField(ModifyType) == info.getField("Wisdom") && _onWisdomChangedEvent != null)
             {
                 _showUpUI(uiWisUp, ref m_upUIWisTimer);
                 if (_onWisdomChangedEvent != null)
                     _onWisdomChangedEvent();
             }
-            if (info.getFiled(ModifyType) == info.getFiled("Charisma") && _onCharismaChangedEvent != null)
+            if (info.getField(ModifyType) == info.getField("Charisma") && _onCharismaChangedEvent != null)
             {
                 _showUpUI(uiCharmUp, ref m_upUICharmTimer);
                 if (_onCharismaChangedEvent != null)
@@ -1011,7 +1011,7 @@ public class Player : Character
             }
             // Money edited through the field table bypasses the money property, so the money event
             // is raised here with the applied change.
-            if (info.getFiled(ModifyType) == info.getFiled("Money"))
+            if (info.getField(ModifyType) == info.getField("Money"))
             {
                 if (_onMoneyChanged != null)
                     _onMoneyChanged(ModifyValue);
@@ -1064,7 +1064,7 @@ public class Player : Character
         {
             List<int> BuffList = new List<int> { (int)Value_1, (int)Value_2, (int)Value_3, (int)Value_4, (int)Value_5, (int)Value_6 };
             // Zero entries are dropped so that unused slots add no buff.
-            BuffList = Func.RemoveAllZeroFormIntList(BuffList);
+            BuffList = Func.RemoveAllZeroFromIntList(BuffList);
             for (int i = 0; i < BuffList.Count; i++)
             {
                 addBuff(BuffList[i], 1);
@@ -1127,7 +1127,7 @@ public class Player : Character
         List<int> SceneIdList = new List<int> { SceneID1, SceneID2, SceneID3, SceneID4, SceneID5, SceneID6 };
         // Zeros are dropped so that empty slots never add or remove a scene id. Adding skips ids
         // that are already present.
-        SceneIdList = Func.RemoveAllZeroFormIntList(SceneIdList);
+        SceneIdList = Func.RemoveAllZeroFromIntList(SceneIdList);
         if (ModifyType == (int)CharacterData.AttributeFunctionModifyType.AddScenesRight && SceneIdList.Count > 0)
         {
             for (int i = 0; i < SceneIdList.Count; i++)
@@ -1295,7 +1295,7 @@ public class Player : Character
         for (int i = ItemList.Count - 1; i >= 0; i--)
             if (ItemList[i] == 0 && ModifyType != (int)CharacterData.AttributeFunctionModifyType.DestroyItemFromPack)
                 DurabilityList.RemoveAt(i);
-        ItemList = Func.RemoveAllZeroFormIntList(ItemList);
+        ItemList = Func.RemoveAllZeroFromIntList(ItemList);
         if (ModifyType == (int)CharacterData.AttributeFunctionModifyType.CreateItemToPack)
         {
             for (int i = 0; i < ItemList.Count; i++)
@@ -1383,7 +1383,7 @@ public class Player : Character
             g.durability += reviseDurability;
         }
     }
-    private void _ConditionToAttributeFunciton(int ConID1, int Effect1, int ConID2, int Effect2, int ConID3, int Effect3)
+    private void _ConditionToAttributeFunction(int ConID1, int Effect1, int ConID2, int Effect2, int ConID3, int Effect3)
     {
         List<int> ConIDList = new List<int>() { ConID1, ConID2, ConID3 };
         List<int> EffectList = new List<int>() { Effect1, Effect2, Effect3 };
@@ -1465,13 +1465,13 @@ public class Player : Character
     /// <summary>
     /// 属性上限管控,需要参考属性表最大值
     /// </summary>
-    public void ContorlPlayerMaxValue()
+    public void ControlPlayerMaxValue()
     {
         // This is a separate clamp into 0..max. The money property caps at 999999, while this
         // clamps at 100000000.
-        info.Money = Func.ContorlValueBetweenZeroToMax(info.Money, 100000000);
-        info.Survival = Func.ContorlValueBetweenZeroToMax(info.Survival, Player.MaxSurvival);
-        info.Happiness = Func.ContorlValueBetweenZeroToMax(info.Happiness, Player.MaxHappiness);
+        info.Money = Func.ControlValueBetweenZeroToMax(info.Money, 100000000);
+        info.Survival = Func.ControlValueBetweenZeroToMax(info.Survival, Player.MaxSurvival);
+        info.Happiness = Func.ControlValueBetweenZeroToMax(info.Happiness, Player.MaxHappiness);
     }
     private bool _CheckConditionSub(int MainCon, int SubCon, float MinValue, float MaxValue,int ExtraValue, float ExtraMin, float ExtraMax)
     {
@@ -1591,7 +1591,7 @@ public class Player : Character
         }
         int currentScene = sm.currentScene.sceneID;
         List<int> ScenesList = new List<int> { SceneId1, SceneId2, SceneId3, SceneId4, SceneId5 };
-        ScenesList = Func.RemoveAllZeroFormIntList(ScenesList);
+        ScenesList = Func.RemoveAllZeroFromIntList(ScenesList);
         for (int i = 0; i < ScenesList.Count; i++)
         {
             if (ScenesList[i] == currentScene)
@@ -1604,7 +1604,7 @@ public class Player : Character
         if (actController.currentAct == null)
             return false;
         List<int> IntList = new List<int> { ListId1, ListId2, ListId3, ListId4,ListId5 };
-        IntList = Func.RemoveAllZeroFormIntList(IntList);
+        IntList = Func.RemoveAllZeroFromIntList(IntList);
 
         if (SubType == (int)CharacterData.ActionInfoType.ActionLevel)
         {
@@ -1684,7 +1684,7 @@ public class Player : Character
     private bool _CheckOnBodyItem(int SubType, int ItemId1, int ItemId2, int ItemId3, int ItemId4, int ItemId5)
     {
         List<int> IntList = new List<int> { ItemId1, ItemId2, ItemId3, ItemId4, ItemId5 };
-        IntList = Func.RemoveAllZeroFormIntList(IntList);
+        IntList = Func.RemoveAllZeroFromIntList(IntList);
         if (SubType == (int)CharacterData.OnBodyItemType.ById)
         {
             for (int i = 0; i < IntList.Count; i++)
@@ -1706,7 +1706,7 @@ public class Player : Character
         else if (SubType == (int)CharacterData.OnBodyItemType.ByIdDurability)
         {
             List<int> IdList = new List<int> { ItemId1, ItemId2, ItemId3 };
-            IdList = Func.RemoveAllZeroFormIntList(IdList);
+            IdList = Func.RemoveAllZeroFromIntList(IdList);
             for (int i = 0; i < IdList.Count; i++)
             {
                 List<ItemGoods> result = findItemList(IdList[i]);
@@ -1722,7 +1722,7 @@ public class Player : Character
         else if (SubType == (int)CharacterData.OnBodyItemType.ByClassDurability)
         {
             List<int> IdList = new List<int> { ItemId1, ItemId2, ItemId3 };
-            IdList = Func.RemoveAllZeroFormIntList(IdList);
+            IdList = Func.RemoveAllZeroFromIntList(IdList);
             for (int i = 0; i < IdList.Count; i++)
             {
                 List<ItemGoods> result = findItemListByClass(IdList[i]);

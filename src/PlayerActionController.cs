@@ -204,7 +204,7 @@ public class PlayerActionController : ActionController
 
         //移除事件为0
         if (eventIdList.Count > 0)
-            eventIdList = Func.RemoveAllZeroFormIntList(eventIdList);
+            eventIdList = Func.RemoveAllZeroFromIntList(eventIdList);
 
         //过滤事件可行
         if (eventIdList.Count > 0)
@@ -220,9 +220,9 @@ public class PlayerActionController : ActionController
 
         //判断事件的比例
         if (eventIdList.Count > 0)
-            pushEvWithChanceId = gmEm.FliterProportion(eventIdList);
+            pushEvWithChanceId = gmEm.FilterProportion(eventIdList);
 
-        // At most one event is pushed per cycle: the one FliterProportion picks from the list
+        // At most one event is pushed per cycle: the one FilterProportion picks from the list
         // after filtering.
         if (pushEvWithChanceId != 0 && GameWorldManager.instance.eventManager.pushEvent(pushEvWithChanceId, m_character, true))
         {

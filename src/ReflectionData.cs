@@ -45,7 +45,7 @@ public class ReflectionData
         return fieldArr[index].GetValue(this);
     }
 
-    public FieldInfo getFiled(int index)
+    public FieldInfo getField(int index)
     {
         var fieldArr = GetType().GetFields();
         if (index >= fieldArr.Length) return null;
@@ -55,7 +55,7 @@ public class ReflectionData
     /// <summary>
     /// Matching is exact and case-sensitive; null means no public field has that name.
     /// </summary>
-    public FieldInfo getFiled(string name)
+    public FieldInfo getField(string name)
     {
         var fieldArr = GetType().GetFields();
         foreach(var field in fieldArr)

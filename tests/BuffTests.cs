@@ -45,7 +45,7 @@ public class BuffTests
             Assert.Equal(0, bc.getBuffCount(301));
             Assert.False(p.addBuff(301));
             Assert.True(p.addBuff(303));
-            Assert.Equal(2, bc.buffClassDist[300].Count);
+            Assert.Equal(2, bc.buffClassDict[300].Count);
             Assert.False(p.removeBuffsWithClass(300, 1));
             Assert.True(p.removeBuffsWithClass(300));
         }

@@ -92,7 +92,7 @@ public class EventTests
             Assert.Equal(new List<int> { 4 }, em.FilterPriority(new List<int> { 1, 3, 4 }));
             int first = 0;
             for (int i = 0; i < 400; ++i)
-                first += em.FliterProportion(new List<int> { 1, 3 }) == 1 ? 1 : 0;
+                first += em.FilterProportion(new List<int> { 1, 3 }) == 1 ? 1 : 0;
             Assert.InRange(first, 250, 350);
         }
     }
