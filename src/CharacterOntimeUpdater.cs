@@ -164,7 +164,7 @@ public class CharacterOntimeUpdater {
 			// Skip the event search if neither a chance nor a certain event is set.
 			if( updater.EventChance + updater.CertainEvent1 + updater.CertainEvent2 + updater.CertainEvent3 + updater.CertainEvent4 + updater.CertainEvent5 > 0 ){    //检查是否激活事件，挑选事件
 
-				GameEventManager gameManager = GameWorldManager.instance.eventManager;
+				GameEventManager eventManager = GameWorldManager.instance.eventManager;
 
 				List< int > idList = new List<int>();
 				int idTemp = 0;
@@ -173,36 +173,36 @@ public class CharacterOntimeUpdater {
 				// enter.
 				if( Func.ChancePass( updater.EventChance , 100 ) ){             //判断是否触发概率事件，如果触发，则按照权值筛选一个事件
 					if( updater.ChanceEvent1 != 0 ){
-						gameManager.AddEventListDataToList( idList , updater.ChanceEvent1 );
+						eventManager.AddEventListDataToList( idList , updater.ChanceEvent1 );
 					}
 					if( updater.ChanceEvent2 != 0 ){
-						gameManager.AddEventListDataToList( idList , updater.ChanceEvent2 );
+						eventManager.AddEventListDataToList( idList , updater.ChanceEvent2 );
 					}
 					if( updater.ChanceEvent3 != 0 ){
-						gameManager.AddEventListDataToList( idList , updater.ChanceEvent3 );
+						eventManager.AddEventListDataToList( idList , updater.ChanceEvent3 );
 					}
 					if( updater.ChanceEvent4 != 0 ){
-						gameManager.AddEventListDataToList( idList , updater.ChanceEvent4 );
+						eventManager.AddEventListDataToList( idList , updater.ChanceEvent4 );
 					}
 					if( updater.ChanceEvent5 != 0 ){
-						gameManager.AddEventListDataToList( idList , updater.ChanceEvent5 );
+						eventManager.AddEventListDataToList( idList , updater.ChanceEvent5 );
 					}
 				}
 				
 				if( updater.CertainEvent1 != 0 ){
-					gameManager.AddEventListDataToList( idList , updater.CertainEvent1 );
+					eventManager.AddEventListDataToList( idList , updater.CertainEvent1 );
 				}
 				if( updater.CertainEvent2 != 0 ){
-					gameManager.AddEventListDataToList( idList , updater.CertainEvent2 );
+					eventManager.AddEventListDataToList( idList , updater.CertainEvent2 );
 				}
 				if( updater.CertainEvent3 != 0 ){
-					gameManager.AddEventListDataToList( idList , updater.CertainEvent3 );
+					eventManager.AddEventListDataToList( idList , updater.CertainEvent3 );
 				}
 				if( updater.CertainEvent4 != 0 ){
-					gameManager.AddEventListDataToList( idList , updater.CertainEvent4 );
+					eventManager.AddEventListDataToList( idList , updater.CertainEvent4 );
 				}
 				if( updater.CertainEvent5 != 0 ){
-					gameManager.AddEventListDataToList( idList , updater.CertainEvent5 );
+					eventManager.AddEventListDataToList( idList , updater.CertainEvent5 );
 				}
 				
 				// Each filter runs only on a non-empty list; idTemp stays 0 if no event is left,
@@ -210,13 +210,13 @@ public class CharacterOntimeUpdater {
 				if( idList.Count > 0 )
 					idList = Func.RemoveAllZeroFromIntList( idList );
 				if( idList.Count > 0 )
-					idList = gameManager.FilterCondition( idList , m_character );		//筛选角色是否满足事件表里的条件
+					idList = eventManager.FilterCondition( idList , m_character );		//筛选角色是否满足事件表里的条件
 				if( idList.Count > 0 )
-					idList = gameManager.FilterTriggerTime( idList , m_character );	//避开事件触发器
+					idList = eventManager.FilterTriggerTime( idList , m_character );	//避开事件触发器
 				if( idList.Count > 0 )
-					idList = gameManager.FilterPriority( idList );					//筛选优先级
+					idList = eventManager.FilterPriority( idList );					//筛选优先级
 				if( idList.Count > 0 )
-					idTemp = gameManager.FilterProportion( idList );				//在剩余的几个事件中，按照事件表中的权重筛选
+					idTemp = eventManager.FilterProportion( idList );				//在剩余的几个事件中，按照事件表中的权重筛选
 				if( idTemp != 0 ){
 					GameWorldManager.instance.eventManager.pushEvent( idTemp , m_character , false );		//发布事件
 				}

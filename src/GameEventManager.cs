@@ -54,8 +54,8 @@ public class GameEventManager
     {
         if (m_eventPool.Count > 0)
         {
-            var eventId = FilterPriority(m_eventPool);
-            var id = FilterProportion(eventId);
+            var eventIds = FilterPriority(m_eventPool);
+            var id = FilterProportion(eventIds);
             _triggerEvent(TableDataManager<TBL_Event>.instance.getTbls(0)[id], GameWorldManager.instance.player, m_eventCDPool[id]);
             m_eventPool.Clear();
             m_eventCDPool.Clear();
@@ -240,7 +240,7 @@ public class GameEventManager
 	/// An event passes if its ConId is empty or if any one of its semicolon-separated condition ids
 	/// holds; its conditions are ORed. A non-numeric entry throws from Convert.ToInt32.
 	/// </summary>
-	public List<int> FilterCondition(List<int> EventId, Player m_character)
+	public List<int> FilterCondition(List<int> EventId, Player character)
 	{
 		List<int> FilteredEventId = new List<int>();
 		Dictionary<int, TBL_Event> EventList = TableDataManager<TBL_Event>.instance.getTbls(0);
@@ -268,7 +268,7 @@ public class GameEventManager
 			}
 			for(int j = 0; j < FilterConIdList.Count; j++)
 			{
-				if(m_character.CheckCondition(FilterConIdList[j], 1))
+				if(character.CheckCondition(FilterConIdList[j], 1))
 				{
 					FilteredEventId.Add(EventId[i]);
 					break;
@@ -282,7 +282,7 @@ public class GameEventManager
     /// TriggerTime 0 means unlimited. Otherwise the event is dropped once the player's count for it
     /// reaches TriggerTime, e.g. TriggerTime 2 with count 2 is filtered out.
     /// </summary>
-    public List<int> FilterTriggerTime(List<int> EventId, Player m_character)
+    public List<int> FilterTriggerTime(List<int> EventId, Player character)
     {
         List<int> FilteredEventId = new List<int>();
         Dictionary<int, TBL_Event> EventList = TableDataManager<TBL_Event>.instance.getTbls(0);
@@ -293,9 +293,9 @@ public class GameEventManager
                 FilteredEventId.Add(EventId[i]);
                 continue;
             }
-            if (m_character.flagData.eventCount.ContainsKey(EventList[EventId[i]].EventId))
+            if (character.flagData.eventCount.ContainsKey(EventList[EventId[i]].EventId))
             {
-                if(m_character.flagData.eventCount[EventList[EventId[i]].EventId] >= EventList[EventId[i]].TriggerTime)
+                if(character.flagData.eventCount[EventList[EventId[i]].EventId] >= EventList[EventId[i]].TriggerTime)
                 {
                     continue;
                 }

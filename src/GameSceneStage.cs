@@ -104,58 +104,58 @@ public class GameSceneStage : StageManager.Stage
         m_canvasScaler = gameUI.GetComponent<CanvasScaler>();
         m_defaultTipsHeight = gameUI.uiTips.sizeDelta.y;
 
-        EventTriggerListener EventTriggerListener = EventTriggerListener.Get(gameUI.uiGoodsPackBtn.gameObject);
-        EventTriggerListener.onClick += onGoodsPackBtnClicked;
+        EventTriggerListener listener = EventTriggerListener.Get(gameUI.uiGoodsPackBtn.gameObject);
+        listener.onClick += onGoodsPackBtnClicked;
        
         // References point at the top buttons here. Listeners are attached, and then the same is
         // done for the bottom set, so both sets respond.
         _setCurrentSpeedUpBtn(true);
 
         // 恢复按钮
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiSpeedUpHourBtn.gameObject);
-        EventTriggerListener.onDown += onSpeedUpHourBtnDown;
-        EventTriggerListener.onUp += onSpeedUpHourBtnUp;
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiSpeedUpMinuteBtn.gameObject);
-        EventTriggerListener.onDown += onSpeedUpMinuteBtnDown;
-        EventTriggerListener.onUp += onSpeedUpMinuteBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiSpeedUpHourBtn.gameObject);
+        listener.onDown += onSpeedUpHourBtnDown;
+        listener.onUp += onSpeedUpHourBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiSpeedUpMinuteBtn.gameObject);
+        listener.onDown += onSpeedUpMinuteBtnDown;
+        listener.onUp += onSpeedUpMinuteBtnUp;
         
         _setCurrentSpeedUpBtn(false);
        
         // 恢复按钮
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiSpeedUpHourBtn.gameObject);
-        EventTriggerListener.onDown += onSpeedUpHourBtnDown;
-        EventTriggerListener.onUp += onSpeedUpHourBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiSpeedUpHourBtn.gameObject);
+        listener.onDown += onSpeedUpHourBtnDown;
+        listener.onUp += onSpeedUpHourBtnUp;
         
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiSpeedUpMinuteBtn.gameObject);
-        EventTriggerListener.onDown += onSpeedUpMinuteBtnDown;
-        EventTriggerListener.onUp += onSpeedUpMinuteBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiSpeedUpMinuteBtn.gameObject);
+        listener.onDown += onSpeedUpMinuteBtnDown;
+        listener.onUp += onSpeedUpMinuteBtnUp;
 
         //生存
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiSurvival.gameObject);
-        EventTriggerListener.onDown += _onHPBtnDown;
-        EventTriggerListener.onUp += _onUITipsBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiSurvival.gameObject);
+        listener.onDown += _onHPBtnDown;
+        listener.onUp += _onUITipsBtnUp;
         //精神
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiHappiness.gameObject);
-        EventTriggerListener.onDown += _onSPBtnDown;
-        EventTriggerListener.onUp += _onUITipsBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiHappiness.gameObject);
+        listener.onDown += _onSPBtnDown;
+        listener.onUp += _onUITipsBtnUp;
         //健康
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiConstitution.gameObject);
-        EventTriggerListener.onDown += _onConstitutionBtnDown;
-        EventTriggerListener.onUp += _onUITipsBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiConstitution.gameObject);
+        listener.onDown += _onConstitutionBtnDown;
+        listener.onUp += _onUITipsBtnUp;
         //智慧
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiWisdom.gameObject);
-        EventTriggerListener.onDown += _onWisdomBtnDown;
-        EventTriggerListener.onUp += _onUITipsBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiWisdom.gameObject);
+        listener.onDown += _onWisdomBtnDown;
+        listener.onUp += _onUITipsBtnUp;
         //魅力
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiCharisma.gameObject);
-        EventTriggerListener.onDown += _onCharismaBtnDown;
-        EventTriggerListener.onUp += _onUITipsBtnUp;
+        listener = EventTriggerListener.Get(gameUI.uiCharisma.gameObject);
+        listener.onDown += _onCharismaBtnDown;
+        listener.onUp += _onUITipsBtnUp;
         //展开任务buff列表的按钮
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiTaskBuffTarget.gameObject);
-        EventTriggerListener.onClick += _onTaskBuffUnfoldButtonClicked;
+        listener = EventTriggerListener.Get(gameUI.uiTaskBuffTarget.gameObject);
+        listener.onClick += _onTaskBuffUnfoldButtonClicked;
 
-        EventTriggerListener = EventTriggerListener.Get(gameUI.uiGameSettingBtn.gameObject);
-        EventTriggerListener.onClick += onGameSettingBtnClicked;
+        listener = EventTriggerListener.Get(gameUI.uiGameSettingBtn.gameObject);
+        listener.onClick += onGameSettingBtnClicked;
 
         gameUI.uiCommand.onEndEdit.AddListener(onCommand);
 

@@ -417,8 +417,8 @@ public class MainGame : StageManager {
 
 		// A new game rebuilds empty per-scene temp data, keyed by scene object name.
 		m_tempDatas.Clear ();
-		var go = m_worldManager.sceneManager.scenes;
-		foreach (var scene in go.Values) {
+		var scenes = m_worldManager.sceneManager.scenes;
+		foreach (var scene in scenes.Values) {
 			m_tempDatas [scene.name] = new TempData ();
 			scene.buildTempData (m_tempDatas [scene.name]);
 		}
@@ -432,8 +432,8 @@ public class MainGame : StageManager {
 			return false;
 		}
 
-		var go = m_worldManager.sceneManager.scenes;
-		foreach (var scene in go.Values) {
+		var scenes = m_worldManager.sceneManager.scenes;
+		foreach (var scene in scenes.Values) {
 			// Every scene must have a Scene entry in the save; one missing entry fails the whole
 			// load.
 			if (m_tempDatas.ContainsKey (scene.name))

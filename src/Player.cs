@@ -223,8 +223,8 @@ public class Player : Character
         GameSceneStage stage = MainGame.instance.currentStage as GameSceneStage;
         if (stage == null)
             return;
-        GameSceneManager gm = GameWorldManager.instance.sceneManager;
-        GameScene scene = gm.findScene(sceneId);
+        GameSceneManager sm = GameWorldManager.instance.sceneManager;
+        GameScene scene = sm.findScene(sceneId);
         if (scene != null)
             stage.suddenChangeScene(scene);
     }
@@ -233,8 +233,8 @@ public class Player : Character
         GameSceneStage stage = MainGame.instance.currentStage as GameSceneStage;
         if (stage == null)
             return;
-        GameSceneManager gm = GameWorldManager.instance.sceneManager;
-        GameScene scene = gm.findScene((GameSceneManager.SceneType)type, this);
+        GameSceneManager sm = GameWorldManager.instance.sceneManager;
+        GameScene scene = sm.findScene((GameSceneManager.SceneType)type, this);
         if (scene != null)
             stage.suddenChangeScene(scene);
     }
@@ -1622,9 +1622,9 @@ public class Player : Character
         else if (SubType == (int)CharacterData.ActionInfoType.GoodsId || SubType == (int)CharacterData.ActionInfoType.GoodsClass)
         {
             Goods owner = actController.currentAct.ownerPart as Goods;
-            Goods m_g = owner.manager;
+            Goods manager = owner.manager;
             Goods g;
-            if (m_g) g = owner;
+            if (manager) g = owner;
             else g = owner.manager;
             if (g == null)
                 g = owner;
