@@ -28,8 +28,9 @@ public class PlayerActionController : ActionController
 
     protected override void _onStart()
     {
+        var tempData = m_currentAct.data;
         m_character.AttributeRevise( m_currentAct.data.StartEffect, 1);
-        m_character.reaction(m_currentAct.data.StartReAction, GameWorldManager.instance.system.react_actSayChance);
+        m_character.reaction(tempData.StartReAction, GameWorldManager.instance.system.react_actSayChance);
     }
 
     protected override void _onEnd(InterruptType type)

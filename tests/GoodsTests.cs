@@ -46,6 +46,7 @@ public class GoodsTests
             Assert.Contains("[Text] 吃苹果", screen);
             Assert.Contains("[PackName] [背包]", screen);
             g.run("click 吃苹果");
+            Assert.False(g.logged("Exception"));
             Assert.Null(p.findItem(1));
 
             g.tap(goods(2200).transform.position).run("wait 9");
